@@ -1,0 +1,6 @@
+using PBMessage;
+
+public class BattleRhythmResult
+{
+
+}

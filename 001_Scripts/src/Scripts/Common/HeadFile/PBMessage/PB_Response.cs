@@ -1,0 +1,46 @@
+using ProtoBuf;
+using System;
+
+namespace PBMessage
+{
+    public class PB_Response : PacketBase
+    {
+        private Int64 _userdata;
+
+        public PB_Response() { }
+
+        protected override ReadHandle[] fieldReadMap()
+        {
+            return _PB_Response_readers;
+        }
+
+        protected override WriteHandle[] fieldWriteMap()
+        {
+            return _PB_Response_writers;
+        }
+
+        public static PacketBase CreatePacket()
+        {
+            return new PB_Response();
+        }
+
+        //  required属性
+        public Int64 userdata
+        {
+            get { return this._userdata; }
+            set { this._userdata = value; }
+        }
+
+        private static ReadHandle[] _PB_Response_readers = new ReadHandle[] {
+        (ProtoReader r, PacketBase p) => { ((PB_Response)p)._userdata = (long)PacketBase.ReadInt64(r); }
+        };
+
+        private static WriteHandle[] _PB_Response_writers = new WriteHandle[] {
+        (ProtoWriter w, PacketBase p) =>
+        {
+            PacketBase.WriteInt64(1, ((PB_Response)p)._userdata, w, false);
+        }
+        };
+
+    }
+}
