@@ -9,7 +9,7 @@ using JALVAVEL;
 using Spine;
 using System;
 using Model;
-using Logger = SP.Logger;
+using Logger = JALVAVEL.Logger;
 
 //商店
 public class WinStore : Window

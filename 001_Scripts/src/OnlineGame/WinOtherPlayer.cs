@@ -15,7 +15,7 @@ public class WinOtherPlayer : Window
     /// <summary>
     /// 玩家信息
     /// </summary>
-    public FriendInfo friend;
+    public Model.FriendInfo friend;
 
     /// <summary>
     /// 控制某阶的小段位显示，1~10
@@ -1372,7 +1372,7 @@ public class WinOtherPlayer : Window
             if (pkt.errcode == (uint)(errorcode.SUCCESS))
             {
                 PB_OtherPlayerInfo other = pkt.DecodePB<PB_OtherPlayerInfo>();
-                FriendInfo myfriend = new FriendInfo();
+                Model.FriendInfo myfriend = new Model.FriendInfo();
                 myfriend.roleid = other.userid;
                 myfriend.rolename = other.name;
                 myfriend.head_icon = other.useicon;

@@ -49,6 +49,7 @@ namespace Net
 
         public const int VERSION = 1;
         public const int HeaderLength = 14;
+        public const int NETPACKET_HEAD_LEN = HeaderLength;
         public const int SizeLength = 4;
         public const int VersionLength = 2;
         public const int OpcodeLength = 4;

@@ -237,6 +237,7 @@ public class Updater : MWindow
 	#region ********************************Updating GameApp***********************************************
 	private void DownLoadApp()
 	{
+		StartCoroutine(_DowloadApp());
     }
     IEnumerator _DowloadApp()
 	{

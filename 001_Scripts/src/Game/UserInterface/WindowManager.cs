@@ -4,7 +4,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using Messenger;
+using static Messenger;
 
 public class WindowManager : MonoBehaviour
 {

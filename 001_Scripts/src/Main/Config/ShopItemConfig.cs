@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using Shared;
-using WinStore;
+using static WinStore;
 
 namespace Config {
     [System.Serializable]

@@ -7,7 +7,7 @@ using Model;
 using Net;
 using PBMessage;
 using UnityEngine;
-using Logger = SP.Logger;
+using Logger = JALVAVEL.Logger;
 
 namespace Battle
 {

@@ -453,7 +453,7 @@ public class WinGameGuide : MonoBehaviour
         move_sign.parent = MyCharacter.transform.parent;
         move_sign.localScale = Vector3.one;
         BattleCube cube = CubesManager.Instance().GetCube((int)vo.x,(int)vo.z);
-        vo.y += cube.height == BattleCube.HeightType.None ? 0: (cube.height == BattleCube.HeightType.Brush ? 0.1f : (cube.height == BattleCube.HeightType.Height0 ? 0.2f: (cube.height == BattleCube.HeightType.Height1 ? 0.6f : (cube.height == BattleCube.HeightType.Height2 ? 1.0f : (cube.height == BattleCube.HeightType.Height3 ? 1.5f : 1.9f)))));
+        vo.y += cube.height == BattleCube.HeightType.Ground ? 0: (cube.height == BattleCube.HeightType.Brush ? 0.1f : (cube.height == BattleCube.HeightType.Height0 ? 0.2f: (cube.height == BattleCube.HeightType.Height1 ? 0.6f : (cube.height == BattleCube.HeightType.Height2 ? 1.0f : (cube.height == BattleCube.HeightType.Height3 ? 1.5f : 1.9f)))));
         move_sign.localPosition = vo;
     }
 
@@ -533,7 +533,7 @@ public class WinGameGuide : MonoBehaviour
             return;
         }
         CommandRhythm comRhythm = new CommandRhythm(enemyuserid);
-        comRhythm.dir = direction == 0 ? Character.Direction.up : (direction == 1 ? Character.Direction.down : (direction == 2 ? Character.Direction.left : Character.Direction.right));
+        comRhythm.dir = direction == 0 ? Character.Direction.Up : (direction == 1 ? Character.Direction.Down : (direction == 2 ? Character.Direction.Left : Character.Direction.Right));
         comRhythm.level = Battle.MusicStepManager.ClickLevelType.Click_Excellent;
         comRhythm.stepCount = 1;
         comRhythm.CreatClickCube = true;

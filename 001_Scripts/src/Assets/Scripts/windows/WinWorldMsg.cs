@@ -303,7 +303,7 @@ public class WinWorldMsg : MonoBehaviour
 
             if (info.responseType == (long)SeachBackType.Player_Info)
             {
-                FriendInfo friend = new FriendInfo();
+                Model.FriendInfo friend = new Model.FriendInfo();
                 friend.roleid = info.userid;
                 friend.rolename = info.name;
                 friend.head_icon = info.useicon;

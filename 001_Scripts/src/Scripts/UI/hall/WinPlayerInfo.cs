@@ -1769,7 +1769,7 @@ typeof(Sprite)));
 			(UnityEngine.Object ob) =>
               {
 				  WinRecharge iw = ob as WinRecharge;
-				  iw.InitInfo();
+				  iw.InitInfo(false);
               });
     }
 	void OpenOtherPlayerInfo(string roleid)

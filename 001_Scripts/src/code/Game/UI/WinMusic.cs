@@ -10,7 +10,7 @@ using Model;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Assertions;
-using Logger = SP.Logger;
+using Logger = JALVAVEL.Logger;
 
 public class WinMusic : Window
 {

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using AssetBundles;
 using UnityEngine;
 using JALVAVEL;
-using Logger = SP.Logger;
+using Logger = JALVAVEL.Logger;
 
 public class BundleLoader : MonoBehaviour
 {

@@ -54,9 +54,9 @@ public class WinLogin:Window
 			if (!www.isDone || !String.IsNullOrEmpty(www.error) || String.IsNullOrEmpty(www.text))
 			{
 				Debug.LogFormat("网络连接失败:{0}。", www.error);
-				www.Dispose();
+				WindowManager.ShowTip("公告提示", "公告获取失败", 3);
 			}
-			try
+			else try
 			{
 				notice = LitJson.JsonMapper.ToObject<AllNotices>(www.text);
 			}
@@ -280,6 +280,7 @@ public class WinLogin:Window
 	}
 	public void OnLoginSuccess(PBMessage.PB_Login_Response pbmsg)
 	{
+		if(this.name!=null){this.AddRecord(this.name.text.Trim(),this.pass.text.Trim());this.WriteRecord();}
 		this.SettingChange(pbmsg);
 		Main.Instance.IsInGame=true;
 		if(pbmsg.battleserver!=null)

@@ -235,6 +235,7 @@ public class NetConnectWindow : MWindow {
             WindowManager.CreateWindow("ui", "WinReConnect", typeof(WinReconnect), null, WindowManager.WindowLayer.NormalUI);
 			win = WindowManager.Container.GetComponentInChildren<WinReconnect>();
         }
+        if (win != null) win.setReconnectCount(connectcount);
     }
 
     public static void Hide() {

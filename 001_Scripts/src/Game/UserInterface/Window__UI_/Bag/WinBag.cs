@@ -1,7 +1,7 @@
 using System;
 using UnityEngine;
 using UnityEngine.UI;
-using Messenger;
+using static Messenger;
 
 public class WinBag : Window
 {

@@ -189,6 +189,7 @@ namespace Net
                     return;
                 handleError(ERR_READ, "HandleRead exception: " + exp.ToString());
             }
+            catch (ObjectDisposedException) { }
         }
 
         public int SendPacket(NetPacket pkt)
@@ -234,6 +235,7 @@ namespace Net
                     return;
                 handleError(ERR_WRITE, "HandleWrite Exception:" + exp.ToString());
             }
+            catch (ObjectDisposedException) { }
         }
     }
 }

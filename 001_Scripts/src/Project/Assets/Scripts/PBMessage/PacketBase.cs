@@ -138,7 +138,7 @@ namespace PBMessage
             ProtoWriter.WriteSingle(value, dest);
         }
 
-        protected static void WriteInt64(int fieldNumber, long? value, ProtoWriter dest, bool check)
+        protected static void WriteInt64(int fieldNumber, long? value, ProtoWriter dest, bool check = true)
         {
             if (check && !value.HasValue || dest == null)
                 return;
@@ -166,7 +166,7 @@ namespace PBMessage
             ProtoWriter.WriteUInt64(value, dest);
         }
 
-        protected static void WriteInt32(int fieldNumber, int? value, ProtoWriter dest, bool check)
+        protected static void WriteInt32(int fieldNumber, int? value, ProtoWriter dest, bool check = true)
         {
             if (check && !value.HasValue || dest == null)
                 return;
@@ -180,7 +180,7 @@ namespace PBMessage
             ProtoWriter.WriteInt32(value, dest);
         }
 
-        protected static void WriteBoolean(int fieldNumber, bool? value, ProtoWriter dest, bool check)
+        protected static void WriteBoolean(int fieldNumber, bool? value, ProtoWriter dest, bool check = true)
         {
             if (check && !value.HasValue || dest == null)
                 return;
@@ -194,7 +194,7 @@ namespace PBMessage
             ProtoWriter.WriteBoolean(value, dest);
         }
 
-        protected static void WriteString(int fieldNumber, string value, ProtoWriter dest, bool check)
+        protected static void WriteString(int fieldNumber, string value, ProtoWriter dest, bool check = true)
         {
             if (check && value == null || dest == null)
                 return;

@@ -2,7 +2,7 @@ using System.Collections;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using Character;
+using static Character;
 
 public class WintouchControl : Window {
     private Transform myTran;
@@ -190,7 +190,7 @@ public class WintouchControl : Window {
         long skillid = Battle.CharacterManager.singleton().myRole.playerSkill.skillid;
         Battle.CommandSkill info = new Battle.CommandSkill(Main.MyUserId);
         info.skill = skillid;
-        if (Battle.CharacterManager.singleton().myRole.curState == Character.State.NotMove) {
+        if (Battle.CharacterManager.singleton().myRole.curState == Character.CharacterState.STAND) {
             return;
         }
         Battle.GameBattle.Instance.myRoleCurFrameCommands.Add(info);

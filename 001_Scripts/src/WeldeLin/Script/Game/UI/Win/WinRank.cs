@@ -321,7 +321,7 @@ public class WinRank : Window
         coroutineDelayHide = StartCoroutine(CloseDelay());
 
 
-        WinHall hall = WindowManager.CreateWindow("ui", "hall", typeof(WinHall)) as WinHall;
+        WindowManager.CreateWindow("ui", "hall", typeof(WinHall));
 
         LeanTween.move(transform.Find("Left").GetComponent<RectTransform>(), new Vector3(-237.7f, 0), 0.2f).setFrom(new Vector3(0, 0));
         LeanTween.alpha(transform.Find("Left").GetComponent<RectTransform>(), 1, 0.2f).setFrom(new Vector3(1, 0));

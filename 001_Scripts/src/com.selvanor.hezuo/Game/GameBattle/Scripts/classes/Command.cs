@@ -1,7 +1,7 @@
 using UnityEngine;
 using PBMessage;
 using JALVAVEL;
-using Logger = SP.Logger;
+using Logger = JALVAVEL.Logger;
 
 namespace Battle
 {

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using Battle;
-using Character;
+using static Character;
 
 //类名
 public class RoleNameDate {

@@ -1,0 +1,21 @@
+using ShareSDK.Bridge;
+using UnityEngine;
+using UnityEngine.UI;
+
+// 战斗结果分享: 把本局的名次和得分交给分享 SDK
+public class BattleShare : Window
+{
+    void Start()
+    {
+        transform.Find("bg/share").GetComponent<Button>().onClick.AddListener(() =>
+        {
+            PBMessage.PB_GameEndInfo result = Battle.GameBattle.Instance == null ? null : Battle.GameBattle.Instance.gameResult;
+            string text = "我在勇士冲冲冲里完成了一局对战!";
+            if (result != null && result.player != null)
+                text = string.Format("我在勇士冲冲冲里获得第{0}名, 得分{1}!", result.player.rank, result.player.allscore);
+            ShareSDKBridge.Share("勇士冲冲冲", text, Main.GetAppPageAddress());
+            Destroy(gameObject);
+        });
+        transform.Find("bg/close").GetComponent<Button>().onClick.AddListener(() => { Destroy(gameObject); });
+    }
+}

@@ -1,0 +1,30 @@
+using System;
+using System.IO;
+using UnityEngine;
+using UnityEngine.Host;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+// Boots the game the way the launcher does, from an empty scene, in a fresh persistent data folder.
+public static class Boot
+{
+    public static string Start()
+    {
+        string persistent = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(persistent);
+        GameLauncher.Program.Boot(persistent);
+        return persistent;
+    }
+
+    public static void Until(Func<bool> condition, float seconds = 20)
+    {
+        Assert.True(Player.RunUntil(condition, seconds), "timed out");
+    }
+
+    public static Transform Find(string path)
+    {
+        GameObject go = GameObject.Find(path);
+        return go == null ? null : go.transform;
+    }
+}
