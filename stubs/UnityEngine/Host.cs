@@ -345,8 +345,8 @@ namespace UnityEngine.Host
                     case Button bt: parts.Add(bt.interactable ? "Button" : "Button (not interactable)"); break;
                     case Toggle tg: parts.Add("Toggle " + (tg.isOn ? "on" : "off") + (tg.interactable ? "" : " (not interactable)")); break;
                     case Slider s: parts.Add($"Slider {s.value.ToString("0.##", CultureInfo.InvariantCulture)}/{s.maxValue.ToString("0.##", CultureInfo.InvariantCulture)}"); break;
-                    case IEventSystemHandler _: parts.Add(c.GetType().Name); break;
                 }
+                if (c is IEventSystemHandler) parts.Add(c.GetType().Name);
             }
             return parts.Count == 0 ? "" : " [" + string.Join("] [", parts) + "]";
         }
