@@ -12,6 +12,9 @@ namespace Servers
         /// <summary>The game server (TCP 127.0.0.1:39000), once started.</summary>
         public static GameServer Game { get; private set; }
 
+        /// <summary>The battle server (TCP 127.0.0.1:39100), once started.</summary>
+        public static BattleServer Battle { get; private set; }
+
         /// <summary>Log line sink of all stand-ins (standard error by default; standard output is the screen).</summary>
         public static Action<string> Log = s => Console.Error.WriteLine(s);
 
@@ -24,6 +27,8 @@ namespace Servers
                 var game = new GameServer();
                 game.Start();
                 WebHosts.Start();
+                Battle = new BattleServer();
+                Battle.Start();
                 Game = game;
             }
         }
@@ -44,6 +49,7 @@ namespace Servers
                     return;
                 Game.Stop();
                 WebHosts.Stop();
+                Battle.Stop();
                 Game = null;
             }
         }
