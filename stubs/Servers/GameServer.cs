@@ -193,7 +193,7 @@ namespace Servers
         readonly Dictionary<int, Handler> handlers = new Dictionary<int, Handler>();
         readonly HashSet<int> beforeLogin = new HashSet<int>();
         TcpListener listener;
-        long nextRoleId = 200001;
+        long nextRoleId = 1000001;          // players are above 1000000, robots below (WinIndividualResult.cs:140)
         long nextTeamId = 1;
 
         public static long Now { get { return DateTimeOffset.UtcNow.ToUnixTimeSeconds(); } }
