@@ -910,6 +910,7 @@ namespace Battle
         public void GameClose()
         {
             WindowManager.CreateLoadingWin(LoadingWinOpen);
+			if (gameResult != null) WinIndividualResult.ChangeData((int)gameResult.battletype);
 			UILoading.value = 0.3f;
         }
 

@@ -231,16 +231,16 @@ public class GroupCountManager : MonoBehaviour {
         myTran.Find("Mid/personal_record_panel/volume_score/Text").GetComponent<Text>().text = result.player.score_cube.ToString();  //音量分
         myTran.Find("Mid/personal_record_panel/hit_score/Text").GetComponent<Text>().text = result.player.score_click.ToString();    //连击分
         myTran.Find("Mid/personal_record_panel/kill_score/Text").GetComponent<Text>().text = result.player.score_kill.ToString();    //击杀分
-        if (result.player.allscore > User.Current.CurrentRole.battleInfo.singleday.maxscoreall) {
+        if (result.player.allscore > User.Current.CurrentRole.battleInfo.groupday.maxscoreall) {
             myTran.Find("Mid/personal_record_panel/total_score/daily_record").gameObject.SetActive(true);
         }
-        if (result.player.score_cube > User.Current.CurrentRole.battleInfo.singleday.maxscorerectl) {
+        if (result.player.score_cube > User.Current.CurrentRole.battleInfo.groupday.maxscorerectl) {
             myTran.Find("Mid/personal_record_panel/volume_score/daily_record").gameObject.SetActive(true);
         }
-        if (result.player.score_click > User.Current.CurrentRole.battleInfo.singleday.maxscoreclickcomb) {
+        if (result.player.score_click > User.Current.CurrentRole.battleInfo.groupday.maxscoreclickcomb) {
             myTran.Find("Mid/personal_record_panel/hit_score/daily_record").gameObject.SetActive(true);
         }
-        if (result.player.score_kill > User.Current.CurrentRole.battleInfo.singleday.maxscorekill) {
+        if (result.player.score_kill > User.Current.CurrentRole.battleInfo.groupday.maxscorekill) {
             myTran.Find("Mid/personal_record_panel/kill_score/daily_record").gameObject.SetActive(true);
         }
 
@@ -257,7 +257,7 @@ public class GroupCountManager : MonoBehaviour {
             my_kill.transform.Find("kill_count/Text").GetComponent<Text>().text = "击杀" + result.player.mykill[i].killnum + "次";
             my_kill.transform.Find("enemy").GetComponent<Text>().text = result.player.mykill[i].name;
             my_kill.transform.Find("leftborder/head").GetComponent<Image>().sprite = BundleLoader.LoadAssetSync<Sprite>("headicon", User.Current.CurrentRole.baseinfo.useicon.ToString());
-            my_kill.transform.Find("rightborder/head").GetComponent<Image>().sprite = BundleLoader.LoadAssetSync<Sprite>("headicon", result.ranks[i].useicon.ToString());
+            my_kill.transform.Find("rightborder/head").GetComponent<Image>().sprite = BundleLoader.LoadAssetSync<Sprite>("headicon", result.player.mykill[i].useicon.ToString());
 
 
             my_kill.transform.SetParent(mykill.transform);
@@ -301,7 +301,7 @@ public class GroupCountManager : MonoBehaviour {
             }
         }
         myTran.Find("Mid/rhythm_count_panel/account_panel/hit/number").GetComponent<Text>().text = result.player.maxhitnum.ToString();
-        if (result.player.maxhitnum > User.Current.CurrentRole.battleInfo.singlehistory.maxnumclick) {
+        if (result.player.maxhitnum > User.Current.CurrentRole.battleInfo.grouphistory.maxnumclick) {
             myTran.Find("Mid/rhythm_count_panel/account_panel/hit/record").gameObject.SetActive(true);
         }
         myTran.Find("Mid/rhythm_count_panel/account_panel/rank/Image").GetComponent<Image>().sprite = BundleLoader.LoadAssetSync<Sprite>("battleresult", Config.RhythmItem.GetItem(result.player.clickgrade).rhythm);

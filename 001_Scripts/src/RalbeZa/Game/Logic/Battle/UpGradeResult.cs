@@ -250,7 +250,7 @@ public class UpGradeResult : MonoBehaviour
     {
         myTran.Find("body/btn_next").GetComponent<Button>().onClick.RemoveAllListeners();
 
-        if (Battle.GameBattle.battleType == Battle.BattleType.Single)
+        if (Battle.GameBattle.battleType == Battle.BattleType.Single || Battle.GameBattle.battleType == Battle.BattleType.Local)
         {
             WindowManager.CreateWindow("ui", "result_count", typeof(ResultCountManager), transform, WindowManager.WindowLayer.NormalUI, null);
         }

@@ -89,7 +89,7 @@ public class WinIndividualResult : Window {
     //初始化ui文本
     void InitLabelText() {
         ExternalCharacter myCh = CharacterManager.p_Singleton.myRole;
-        if (GameBattle.battleType == BattleType.Single) {
+        if (GameBattle.battleType == BattleType.Single || GameBattle.battleType == BattleType.Local) {
             rank.text = RankInList(CharacterManager.p_Singleton.ExCharacters, myCh).ToString();
             myTran.Find("body/body_rate_bg/size/DH/body_rate_grade/rank/body_pattern").GetComponent<Text>().text = "您的排名";
             myTran.Find("body/btn_next").GetComponent<Button>().onClick.AddListener(ClickNext);
@@ -128,7 +128,6 @@ public class WinIndividualResult : Window {
         result = Battle.GameBattle.Instance.gameResult;
         rhythmlevel.text = Config.RhythmItem.GetItem(result.player.clickgrade).rhythm;
         isStart = true;
-        ChangeData((int)result.battletype);
     }
     //返回
     public void ClickNext() {
@@ -136,7 +135,7 @@ public class WinIndividualResult : Window {
         btn_return.GetComponent<Button>().onClick.RemoveAllListeners();
         Model.User.Current.CurrentRole.lastPlayer.Clear();
 
-        foreach(PBMessage.PB_GameEnd_RankInfo ch in GameBattle.Instance.gameResult.ranks) {
+        if (GameBattle.Instance.gameResult != null) foreach(PBMessage.PB_GameEnd_RankInfo ch in GameBattle.Instance.gameResult.ranks) {
             if(ch.roleid>1000000 && ch.roleid != Model.User.Current.CurrentRole.roleid) {
                 Model.Friend friendinfo = new Model.Friend();
                 friendinfo.roleid = ch.roleid;
@@ -166,8 +165,8 @@ public class WinIndividualResult : Window {
         WindowManager.CreateWindow("ui", "self_count_1", typeof(SelfCountRhy));
     }
     //改变战绩数据
-    void ChangeData(int i) {
-        result = Battle.GameBattle.Instance.gameResult;
+    public static void ChangeData(int i) {
+        var result = Battle.GameBattle.Instance.gameResult;
         long[] data = new long[5];
         data[0] = result.player.allscore;
         data[1] = result.player.score_cube;
