@@ -241,7 +241,8 @@ namespace UnityEngine
         internal Vector2 m_SizeDelta = new Vector2(100, 100), m_AnchorMin = new Vector2(0.5f, 0.5f), m_AnchorMax = new Vector2(0.5f, 0.5f), m_Pivot = new Vector2(0.5f, 0.5f);
         public Vector2 anchoredPosition { get => new Vector2(m_LocalPosition.x, m_LocalPosition.y); set => m_LocalPosition = new Vector3(value.x, value.y, m_LocalPosition.z); }
         public Vector3 anchoredPosition3D { get => m_LocalPosition; set => m_LocalPosition = value; }
-        public Vector2 sizeDelta { get => m_SizeDelta; set => m_SizeDelta = value; }
+        // a root canvas covers the screen (UI space: one unit per pixel)
+        public Vector2 sizeDelta { get => m_GameObject.GetComponent<Canvas>() != null && (m_Parent == null || m_Parent.m_GameObject.GetComponentInParent<Canvas>() == null) ? new Vector2(Screen.width, Screen.height) : m_SizeDelta; set => m_SizeDelta = value; }
         public Vector2 anchorMin { get => m_AnchorMin; set => m_AnchorMin = value; }
         public Vector2 anchorMax { get => m_AnchorMax; set => m_AnchorMax = value; }
         public Vector2 pivot { get => m_Pivot; set => m_Pivot = value; }

@@ -16,7 +16,7 @@ namespace UnityEngine.Host
     public static class Player
     {
         static readonly Stopwatch real = Stopwatch.StartNew();
-        static double lastFrame;
+        static double lastFrame, frameTime;
         static readonly ConcurrentQueue<Action> mainQueue = new ConcurrentQueue<Action>();
         static GameObject pressed;
         static Vector2 pressPos;
@@ -49,6 +49,8 @@ namespace UnityEngine.Host
             pressed = null;
             while (mainQueue.TryDequeue(out _)) { }
             lastFrame = real.Elapsed.TotalSeconds;
+            // UNITY_FRAME_RATE: paced frames per real second (a slow phone); by default one frame per deltaTime
+            frameTime = float.TryParse(Environment.GetEnvironmentVariable("UNITY_FRAME_RATE"), NumberStyles.Float, CultureInfo.InvariantCulture, out var rate) && rate > 0 ? 1.0 / rate : 0;
         }
 
         public static void RunOnMainThread(Action action) => mainQueue.Enqueue(action);
@@ -57,7 +59,7 @@ namespace UnityEngine.Host
         {
             if (Paced)
             {
-                double wait = lastFrame + Time.deltaTime - real.Elapsed.TotalSeconds;
+                double wait = lastFrame + (frameTime > 0 ? frameTime : Time.deltaTime) - real.Elapsed.TotalSeconds;
                 if (wait > 0) Thread.Sleep(TimeSpan.FromSeconds(wait));
                 lastFrame = real.Elapsed.TotalSeconds;
             }
