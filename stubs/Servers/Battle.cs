@@ -1,5 +1,5 @@
 // Stand-in for the game server, battle area: 20001 individual match → 20002 with a battle server room;
-// 30101 result report → 30100 the result (ranks, level, gold), also for self-play and the guide; the room's first
+// 30101 result report → 30100 the result (ranks, level, gold, rhythm rating), also for self-play and the guide; the room's first
 // report counts for all its players; the results update the roles (level, gold, battle bests); 30102 a team out
 // is accepted; a report for a room that is gone → 30104.
 using System;
@@ -16,6 +16,7 @@ namespace Servers
         // Gold of a result: the rank's settlement gold (type_rank num) shared by placing, and per multi-kill.
         const long GoldGodKill = 50, GoldTripleKill = 10, GoldQuadraKill = 20, GoldPentaKill = 30;
         static readonly Config.RankItem[] RankItems = Tables.Load<Config.RankItem>("type_rank");
+        static readonly Config.RhythmItem[] RhythmItems = Tables.Load<Config.RhythmItem>("type_rhythm");
 
         [Area]
         void BattleArea()
@@ -62,6 +63,7 @@ namespace Servers
             foreach (var x in players)
             {
                 long rank = ranked[x.roleid];
+                Rhythm(x);
                 long lv = LevelOf(x.roleid, room);
                 long newlv = NewLevel(lv, rank, players.Count, type, ranked.Values.Max());
                 long gold = Gold(x, lv, rank, ranked.Values.Max(), type);
@@ -78,7 +80,7 @@ namespace Servers
                 {
                     mine.rank = rank;
                     mine.newlv = newlv;
-                    mine.gold_score = gold - KillGold(x) - x.gold_pick;
+                    mine.gold_score = gold - KillGold(x) - x.gold_pick - x.gold_click;
                     mine.allgold = gold;
                     me.Lv = newlv;
                     me.LvHistory = Math.Max(me.LvHistory, newlv);
@@ -128,6 +130,16 @@ namespace Servers
             if (rank == last && last > 1 && lv > 1)
                 return lv - 1;
             return lv;
+        }
+
+        // The rhythm rating (type_rhythm: the first row whose percent the share of perfect taps reaches) and its gold.
+        static void Rhythm(PB_GameEnd_PlayerInfo x)
+        {
+            long all = x.height0_num + x.height2_num + x.height3_num + x.height4_num;
+            long perfect = all == 0 ? 0 : x.height4_num * 10000 / all;
+            var item = RhythmItems.FirstOrDefault(r => perfect >= r.percent);
+            x.clickgrade = item == null ? 0 : item.id;
+            x.gold_click = item == null ? 0 : item.gold;
         }
 
         static long KillGold(PB_GameEnd_PlayerInfo x)

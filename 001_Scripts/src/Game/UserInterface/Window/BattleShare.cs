@@ -9,11 +9,8 @@ public class BattleShare : Window
     {
         transform.Find("bg/share").GetComponent<Button>().onClick.AddListener(() =>
         {
-            PBMessage.PB_GameEndInfo result = Battle.GameBattle.Instance == null ? null : Battle.GameBattle.Instance.gameResult;
-            string text = "我在勇士冲冲冲里完成了一局对战!";
-            if (result != null && result.player != null)
-                text = string.Format("我在勇士冲冲冲里获得第{0}名, 得分{1}!", result.player.rank, result.player.allscore);
-            ShareSDKBridge.Share("勇士冲冲冲", text, Main.GetAppPageAddress());
+            PBMessage.PB_GameEnd_PlayerInfo player = Battle.GameBattle.Instance.gameResult.player;
+            ShareSDKBridge.Share("勇士冲冲冲", string.Format("我在勇士冲冲冲里获得第{0}名, 得分{1}!", player.rank, player.allscore), Main.GetAppPageAddress());
             Destroy(gameObject);
         });
         transform.Find("bg/close").GetComponent<Button>().onClick.AddListener(() => { Destroy(gameObject); });
