@@ -369,7 +369,7 @@ public class WinStore : Window
         string tipTittle = "";
         if (saveItemInfo.storetype == STORE_TYPE.STORE_TYPE_SKIN)
         {
-            tipTittle = "恭喜您解锁第" + getItemInfoToType(STORE_TYPE.STORE_TYPE_SKIN).Count + "个皮肤!";
+            tipTittle = "恭喜您解锁第" + (getItemInfoToType(STORE_TYPE.STORE_TYPE_SKIN).Count + 1) + "个皮肤!";
         }
         saveStoreItemShare.formPB(name, type, tipTittle, saveItemInfo.objectid, transform);
 

@@ -1,6 +1,7 @@
 // Stand-in for the channel SDK (the platform's sign-in and billing): not rebuilt, only what the game's Interface asks of it.
 // Settings: GAME_SDK_CHANNEL names the channel (default "_test_"); GAME_SDK_LOGIN=1 turns SDK sign-in on.
-// Billing always answers unpaid: an order is recorded and nothing is paid.
+// Billing answers unpaid: an order is recorded and nothing is paid. Only a test's own call sets TestPaid; then the
+// order is paid and PaidNotify hears of it, as the platform's notify reaches the game's order service.
 using System;
 using System.Collections.Generic;
 
@@ -10,6 +11,8 @@ public static class ChannelSDK
     public static Action<string, string> Callback;
     public static readonly List<string> Orders = new List<string>();
     public static readonly List<string> Calls = new List<string>();
+    public static bool TestPaid;
+    public static Action<string> PaidNotify;
 
     public static string Channel
     {
@@ -42,7 +45,11 @@ public static class ChannelSDK
                 return "true";
             case "ReCharge":
                 Orders.Add(param);
-                return "false";
+                if (!TestPaid)
+                    return "false";
+                if (PaidNotify != null)
+                    PaidNotify(param);
+                return "true";
             case "Install":
                 return "false";
             default:

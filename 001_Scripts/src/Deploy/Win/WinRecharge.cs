@@ -146,7 +146,7 @@ public class WinRecharge : Window {
     }
     public static long GetTimeStamp(System.DateTime dt) {
         System.DateTime dtStart = new System.DateTime(1970, 1, 1);
-        int toNow = Convert.ToInt32((dt - dtStart).TotalSeconds);
+        int toNow = Convert.ToInt32((dt.ToUniversalTime() - dtStart).TotalSeconds);
         return toNow;
     }
 
