@@ -1,4 +1,4 @@
-// Stand-in for the game server, store area: 20200 buy by type_store (price taken in its cost item), 20106/20108 equip,
+// Stand-in for the game server, store area (buying, 20200, is ShopBuy.cs): 20106/20108 equip an owned skin / mount,
 // 20205 exchange by type_exchange, 20212 use an item by type_object; every changed count goes out as 20202.
 // Paid recharge orders: the channel SDK stand-in reports them (ChannelSDK.PaidNotify) as the payment platform's notify
 // reaches the game's order service; the order must be one the api host created; then 20202 / 20207 / 20208.
@@ -17,7 +17,6 @@ namespace Servers
         [Area]
         void StoreArea()
         {
-            On(PBMessageID.MSG_SHOPBUY_REQUEST, OnShopBuy);
             On(PBMessageID.MSG_SET_USESKIN_REQUEST, (s, p) => OnEquip(s, p, s.Role.Skins, PBMessageID.MSG_SET_USESKIN_RESPONSE));
             On(PBMessageID.MSG_SET_USEHORSE_REQUEST, (s, p) => OnEquip(s, p, s.Role.Horses, PBMessageID.MSG_SET_USEHORSE_RESPONSE));
             On(PBMessageID.MSG_SHOPEXCHANGE_REQUEST, OnExchange);
@@ -28,33 +27,6 @@ namespace Servers
         static uint Lacking(long costId)
         {
             return costId == 10000001 ? Err.NoGold : costId == 10000006 ? Err.NoDiamond : Err.NoItem;
-        }
-
-        void OnShopBuy(Session s, NetPacket p)
-        {
-            var req = p.DecodePB<PB_ShopBuy_Request>();
-            var r = s.Role;
-            var row = Tables.Store.FirstOrDefault(x => x.objectid == req.itemid && (long)x.storetype == req.shoptype);
-            var owned = req.shoptype == 1 ? r.Musics : req.shoptype == 2 ? r.Horses : req.shoptype == 3 ? r.Skins : null;
-            uint err = row == null ? Err.NoGoods : req.itemnum <= 0 || (owned != null && req.itemnum != 1) ? Err.BadRequest
-                : owned != null && owned.Contains(req.itemid) ? Err.Owned
-                : r.Count(row.cost_id) < row.price * req.itemnum ? Lacking(row.cost_id) : 0;
-            if (err != 0)
-            {
-                s.Send(PBMessageID.MSG_SHOPBUY_RESPONSE, null, err);
-                return;
-            }
-            if (row.price > 0)
-                ChangeItem(r, row.cost_id, -row.price * req.itemnum);
-            if (owned == null)
-                ChangeItem(r, req.itemid, req.itemnum);
-            else
-                owned.Add(req.itemid);
-            if (req.shoptype == 3)
-                s.Send(PBMessageID.MSG_SKIN_ADD_NOTIFY, new PB_Response { userdata = req.itemid });
-            else if (req.shoptype == 1)
-                s.Send(PBMessageID.MSG_MUSIC_ADD_NOTIFY, new PB_Response { userdata = req.itemid });
-            s.Send(PBMessageID.MSG_SHOPBUY_RESPONSE, new PB_ShopBuy_Response { shoptype = req.shoptype, itemid = req.itemid, itemnum = req.itemnum });
         }
 
         void OnEquip(Session s, NetPacket p, List<long> owned, int response)

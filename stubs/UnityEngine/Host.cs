@@ -150,6 +150,10 @@ namespace UnityEngine.Host
         static List<GameObject> Candidates(string path)
         {
             path = path.Trim().Trim('"').Trim('/');
+            // "PATH#N": the N-th (from 1) of the objects PATH names, for rows cloned under one name
+            int hash = path.LastIndexOf('#');
+            if (hash > 0 && int.TryParse(path.Substring(hash + 1), out int n))
+                return Candidates(path.Substring(0, hash)).Skip(n - 1).Take(n > 0 ? 1 : 0).ToList();
             var all = Engine.roots.ToArray().SelectMany(ActiveObjects).ToList();
             var exact = all.Where(g => PathOf(g) == path).ToList();
             return exact.Count > 0 ? exact : all.Where(g => PathOf(g).EndsWith("/" + path, StringComparison.Ordinal)).ToList();

@@ -341,6 +341,7 @@ internal class Main : MonoBehaviour
     {
         Debug.LogError("Main OnDestroy!");
         UnRegisterReturnEvent();
+        listener.RemoveAllListener();
         DetachBattleClientEvent();
         RemoveSdkLoginCallBack();
         gameClient.Close();
