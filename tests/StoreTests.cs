@@ -18,7 +18,7 @@ public class StoreTests
         Boot.Until(() => Shown(view));
     }
 
-    static void Tip(string text) => Boot.Until(() => Shown("tipPanel/bg/Text") && Hall.Text("tipPanel/bg/Text") == text);
+    static void Tip(string text) => Boot.Until(() => Player.Execute("screen").Contains("[Text \"" + text + "\"]"));
 
     // recharge rows: 0 the week card, 1-4 the diamond packs (the two templates come first)
     static string Row(int i, string child) => GameObject.Find("recharge/Center/scroll/list_view_shop").transform.GetChild(i + 2).Find(child).GetComponent<UnityEngine.UI.Text>().text;
