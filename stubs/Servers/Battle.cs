@@ -158,7 +158,7 @@ namespace Servers
         /// <summary>The bests of the battle's kind and of all kinds (day, week, history).</summary>
         static void RecordBests(RoleData r, PB_GameEnd_PlayerInfo x, Battle.BattleType type)
         {
-            long[] got = { x.allscore, x.score_cube, x.score_kill, x.maxhitnum, x.height4_num + x.height3_num + x.height2_num };
+            long[] got = { x.allscore, x.score_cube, x.score_kill, x.score_click, x.maxhitnum };
             int kind = type == Battle.BattleType.Group ? 6 : 3;
             foreach (int i in new[] { 0, 1, 2, kind, kind + 1, kind + 2 })
                 for (int k = 0; k < 5; k++)
