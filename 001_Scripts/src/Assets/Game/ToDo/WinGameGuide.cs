@@ -341,7 +341,9 @@ public class WinGameGuide : MonoBehaviour
     {
         //通关战斗
         ApiRequest.SendEvent("FinishBattleGuide", "完成新手引导战斗");
-        ReturnGuide();
+        Destroy(gameObject);
+        Main.gameClient.SendPacket(NetPacket.NewPBPacket(PBMessageID.MSG_NEWGUILD_REPORT, new PB_Request()));
+        GameBattle.Instance.LocalGameEnd();
     }
 
     void ShowMsgBox()
