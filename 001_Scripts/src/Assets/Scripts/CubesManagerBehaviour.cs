@@ -152,18 +152,19 @@ namespace Battle
         IEnumerator CreateCubes(Action callback)
         {
             int count = Constants.CUBES_PER_ROW;
-            CubesArray = new BattleCube[count * count];
+            BattleCube[] cubes = new BattleCube[count * count];
             for (int z = 0; z < count; z++)
             {
                 for (int x = 0; x < count; x++)
                 {
-                    CubesArray[z * count + x] = new BattleCube(new Vector3Int(x, 0, z));
+                    cubes[z * count + x] = new BattleCube(new Vector3Int(x, 0, z));
                 }
                 if (z % 16 == 15)
                 {
                     yield return null;
                 }
             }
+            CubesArray = cubes;
             if (callback != null)
             {
                 callback();

@@ -214,7 +214,7 @@ namespace Battle
 			};
 
 			// 战斗回放流程不操作 
-			if (GameBattle.battleType != BattleType.Play && GameBattle.battleType != BattleType.Guide)
+			if (GameBattle.battleType != BattleType.Play && GameBattle.battleType != BattleType.Guide && GameBattle.battleType != BattleType.Local)
 			{
 				GameBattle.Instance.myRoleCurFrameCommands.Add(com);
 				com.ExecuteLocal();

@@ -116,7 +116,6 @@ namespace Battle
             Model.RoleBaseInfo baseinfo = Model.User.Current.CurrentRole.baseinfo;
             PB_RoleFightInfo_2 my = NewRoleInfo(Main.MyUserId, baseinfo.name, baseinfo.useskin, baseinfo.useicon, BattleCube.ColorType.Color1, Vector3Int.zero);
             my.lv = baseinfo.lv;
-            my.usehorse = baseinfo.usehorse;
             CreateCharacter(my);
 
             long id = LocalRobotId;

@@ -348,7 +348,7 @@ public class ExternalCharacter : MonoBehaviour
 
         m_username = roleinfo.name;
         newlv = roleinfo.lv;
-        usericon = roleinfo.usehorse;
+        usericon = roleinfo.useicon;
         Speed = (int)roleinfo.speed;
         speedLocal = Speed;
         ch.cubeColor = (BattleCube.ColorType)roleinfo.color;

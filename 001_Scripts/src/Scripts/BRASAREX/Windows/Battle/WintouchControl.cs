@@ -122,7 +122,7 @@ public class WintouchControl : Window {
             ClickLeft();
         }
         else
-        if (Input.GetKeyDown(KeyCode.Space)) {
+        if (Input.GetKeyDown(KeyCode.Space) && Battle.GameBattle.battleType == Battle.BattleType.Group) {
             ClickSprintSkill();
         }
     }
