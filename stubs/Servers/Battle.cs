@@ -1,7 +1,7 @@
 // Stand-in for the game server, battle area: 20001 individual match → 20002 with a battle server room;
 // 30101 result report → 30100 the result (ranks, level, gold), also for self-play and the guide; the room's first
 // report counts for all its players; the results update the roles (level, gold, battle bests); 30102 a team out
-// is accepted; a report for a room that is gone → 30104.
+// is accepted; a report for a room that is gone → 30104; 10016, the player left the game guide, is kept.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -16,6 +16,8 @@ namespace Servers
         // Gold of a result: the rank's settlement gold (type_rank num) shared by placing, and per multi-kill.
         const long GoldGodKill = 50, GoldTripleKill = 10, GoldQuadraKill = 20, GoldPentaKill = 30;
         static readonly Config.RankItem[] RankItems = Tables.Load<Config.RankItem>("type_rank");
+        static readonly Config.RhythmItem[] Rhythms = Tables.Load<Config.RhythmItem>("type_rhythm");
+        public readonly HashSet<long> GuideReported = new HashSet<long>();
 
         [Area]
         void BattleArea()
@@ -23,6 +25,7 @@ namespace Servers
             On(PBMessageID.MSG_MATCHJOIN_REQUEST, OnMatchJoin);
             On(PBMessageID.MSG_BATTLEENG_RESULT_REPORT, OnResultReport);
             On(PBMessageID.MSG_BATTLEENG_GROUP_REPORT, (s, p) => { });
+            On(PBMessageID.MSG_NEWGUILD_REPORT, (s, p) => GuideReported.Add(s.Role.Id));
         }
 
         void OnMatchJoin(Session s, NetPacket p)
@@ -80,6 +83,7 @@ namespace Servers
                     mine.newlv = newlv;
                     mine.gold_score = gold - KillGold(x) - x.gold_pick;
                     mine.allgold = gold;
+                    mine.clickgrade = ClickGrade(x);
                     me.Lv = newlv;
                     me.LvHistory = Math.Max(me.LvHistory, newlv);
                     ChangeItem(me, GoldId, gold);
@@ -128,6 +132,15 @@ namespace Servers
             if (rank == last && last > 1 && lv > 1)
                 return lv - 1;
             return lv;
+        }
+
+        // The rhythm rating (type_rhythm id): the first row whose percent the share of perfect taps (per 10000) reaches.
+        static long ClickGrade(PB_GameEnd_PlayerInfo x)
+        {
+            long all = x.height4_num + x.height3_num + x.height2_num + x.height0_num;
+            long perfect = all == 0 ? 0 : x.height4_num * 10000 / all;
+            var item = Rhythms.FirstOrDefault(r => perfect >= r.percent);
+            return item == null ? 0 : item.id;
         }
 
         static long KillGold(PB_GameEnd_PlayerInfo x)
