@@ -281,4 +281,56 @@ public class SelfPlayTests : System.IDisposable
         Assert.Equal("D", Text("rhythm/num"));
         Assert.Equal("0", Text("your_score/num"));
     }
+
+    [Fact]
+    public void TheGuideStepsAreAnsweredByThePlayersMovesAndLeavingItIsReported()
+    {
+        Enter("right/help");
+        Boot.Until(() => GameObject.Find("guide/msg_ui") != null, 10);
+        var texts = new List<string>();
+        var tips = new List<string>();
+        var kills = new List<long>();
+        var listener = new Messenger.Listener();
+        listener.AddListener<PBMessage.PB_BattleKillOthers_Response>("EVENT_ROLE_KILLED", k => { Assert.Equal(Main.MyUserId, k.killerid); kills.Add(k.bekilledid); });
+        string[] dirs = { "up", "down", "left", "right" };
+        while (GameObject.Find("msg_ui/bg/btn/start_game") == null)
+        {
+            Assert.True(Time.time < 600, "the guide did not end");
+            if (GameObject.Find("guide/msg_ui") != null)
+            {
+                Player.Run(1);
+                Player.Execute("click guide/msg_ui");
+                texts.Add(Text("msg_ui/bg/Text"));
+                if (GameObject.Find("msg_ui/bg/btn/start_game") == null)
+                    Player.Execute("click guide/msg_ui");
+                continue;
+            }
+            var tip = GameObject.Find("guide/msg_tip_ui");
+            if (tip != null)
+            {
+                string name = tip.GetComponentsInChildren<UnityEngine.UI.Image>().Single().name;
+                if (!tips.Contains(name)) tips.Add(name);
+                Player.Frame();
+                continue;
+            }
+            string d = dirs.FirstOrDefault(x => GameObject.Find("touch_control/hand") != null && GameObject.Find("touch_control/" + x + "_panel/" + x) != null);
+            if (d != null)
+            {
+                Player.Execute("click touch_control/" + d + "_panel/" + d);
+                Boot.Until(() => GameObject.Find("touch_control/" + d + "_panel/" + d) == null, 30);
+                continue;
+            }
+            Player.Frame();
+        }
+        listener.RemoveAllListener();
+        Assert.Equal(new[] { "UI_effect_zhiying_yidong", "UI_effect_zhiying_quandi", "UI_effect_zhiying_sharen" }, tips);
+        Assert.StartsWith("HELLO", texts[0]);
+        Assert.Contains(texts, x => x.Contains("个节奏"));
+        Assert.Equal(new long[] { 101, 102 }, kills);
+        Assert.True(Me.ch.SeizedCubes().Count > 25 * 40);
+        Player.Execute("click msg_ui/bg/btn/start_game");
+        Player.Paced = true;
+        Boot.Until(() => Servers.StandIns.Game.GuideReported.Contains(Main.MyUserId));
+        Boot.Until(() => Hall.Current != null && GameBattle.Instance == null);
+    }
 }

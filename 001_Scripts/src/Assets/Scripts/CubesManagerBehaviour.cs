@@ -110,6 +110,8 @@ namespace Battle
                 cubeMaterialArray[i + 10] = assets["cubeColor" + i + "_2"] as Material;
             }
 
+            //引导按 "MainGame/Battle/Main Camera" 找相机
+            battle.name = "Battle";
             TempleteCube = battle.transform.Find("TempleteCube").gameObject;
 
             Transform root = new GameObject("Cubes").transform;
