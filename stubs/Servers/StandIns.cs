@@ -1,5 +1,5 @@
 // Stand-in for the outside servers of the game (game server, web hosts): starts and stops them, all on 127.0.0.1.
-// The launcher and the tests call StandIns.Start(); a second call does nothing.
+// The launcher and the tests call StandIns.Start(); a second call does nothing, nor does a second launcher (it joins the first one's).
 using System;
 using System.IO;
 
@@ -22,7 +22,15 @@ namespace Servers
                 if (Game != null)
                     return;
                 var game = new GameServer();
-                game.Start();
+                try
+                {
+                    game.Start();
+                }
+                catch (System.Net.Sockets.SocketException)
+                {
+                    Log("[stand-ins] 127.0.0.1:" + GameServer.Port + " is in use: this launcher joins the stand-ins another launcher runs");
+                    return;
+                }
                 WebHosts.Start();
                 Game = game;
             }

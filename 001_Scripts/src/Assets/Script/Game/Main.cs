@@ -343,6 +343,7 @@ internal class Main : MonoBehaviour
         UnRegisterReturnEvent();
         DetachBattleClientEvent();
         RemoveSdkLoginCallBack();
+        listener.RemoveAllListener();
         gameClient.Close();
         gameClient = null;
     }

@@ -224,21 +224,24 @@ public class NetConnectWindow : MWindow {
     }
 
     public static bool DoNotShow = false;
+    private static bool showing = false;
 
     public static void Show(int connectcount) {
         if (DoNotShow) {
             return;
         }
+        showing = true;
 
 		WinReconnect win = WindowManager.Container.GetComponentInChildren<WinReconnect>();
         if (win == null) {
-            WindowManager.CreateWindow("ui", "WinReConnect", typeof(WinReconnect), null, WindowManager.WindowLayer.NormalUI);
+            WindowManager.CreateWindow("ui", "WinReConnect", typeof(WinReconnect), null, WindowManager.WindowLayer.NormalUI, (o) => { if (!showing) Hide(); });
 			win = WindowManager.Container.GetComponentInChildren<WinReconnect>();
         }
         if (win != null) win.setReconnectCount(connectcount);
     }
 
     public static void Hide() {
+        showing = false;
 		WinReconnect win = WindowManager.Container.GetComponentInChildren<WinReconnect>();
         if (win != null) {
             Object.Destroy(win.gameObject);
