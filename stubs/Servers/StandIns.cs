@@ -12,6 +12,9 @@ namespace Servers
         /// <summary>The game server (TCP 127.0.0.1:39000), once started.</summary>
         public static GameServer Game { get; private set; }
 
+        /// <summary>The battle server (TCP 127.0.0.1:39100), once started.</summary>
+        public static BattleServer Battle { get; private set; }
+
         /// <summary>Log line sink of all stand-ins (standard error by default; standard output is the screen).</summary>
         public static Action<string> Log = s => Console.Error.WriteLine(s);
 
@@ -32,6 +35,8 @@ namespace Servers
                     return;
                 }
                 WebHosts.Start();
+                Battle = new BattleServer();
+                Battle.Start();
                 Game = game;
             }
         }
@@ -52,6 +57,7 @@ namespace Servers
                     return;
                 Game.Stop();
                 WebHosts.Stop();
+                Battle.Stop();
                 Game = null;
             }
         }
