@@ -344,7 +344,6 @@ internal class Main : MonoBehaviour
         listener.RemoveAllListener();
         DetachBattleClientEvent();
         RemoveSdkLoginCallBack();
-        listener.RemoveAllListener();
         gameClient.Close();
         gameClient = null;
     }
