@@ -189,7 +189,6 @@ namespace Net
                     return;
                 handleError(ERR_READ, "HandleRead exception: " + exp.ToString());
             }
-            catch (ObjectDisposedException) { }
         }
 
         public int SendPacket(NetPacket pkt)
@@ -235,7 +234,6 @@ namespace Net
                     return;
                 handleError(ERR_WRITE, "HandleWrite Exception:" + exp.ToString());
             }
-            catch (ObjectDisposedException) { }
         }
     }
 }
