@@ -83,7 +83,7 @@ public class LoginHallTests
             Assert.False(File.Exists(Path.Combine(data, "sound.xingkong")));
             Assert.Equal("1.0.1", Updater.cachedVersion.resVersion);
         }
-        finally { WebHosts.ResetSettings(); }
+        finally { WebHosts.ResetSettings(); Updater.cachedVersion = null; }   // a new process would start without it
     }
 
     [Fact]
