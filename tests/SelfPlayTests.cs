@@ -95,6 +95,7 @@ public class SelfPlayTests : System.IDisposable
         Assert.Equal(8, CharacterManager.singleton().ExCharacters.Count);
         Assert.Equal(7, Robots.Count());
         Assert.Equal(Main.MyUserId, Me.roleId);
+        Assert.Equal(Model.User.Current.CurrentRole.baseinfo.useicon, Me.usericon);
         Assert.NotNull(GameObject.Find("MainGame/LocalPlayer-" + Main.MyUserId));
         Assert.Equal(25, Me.ch.SeizedCubes().Count);
         Assert.Equal("0.15%", Text("Top/enclosure_size/num"));
@@ -121,6 +122,10 @@ public class SelfPlayTests : System.IDisposable
         Assert.Equal(Character.Direction.Right, Me.ch.turnDir);
         Assert.True(Me.ch.pos.x > p.x);
         Assert.Equal(90f, Me.myTran.localEulerAngles.y, 1);
+        Player.Execute("key Space");
+        Player.Execute("key W");
+        Player.Run(0.2f);
+        Assert.Equal(Character.Direction.Up, Me.ch.turnDir);
     }
 
     [Fact]
