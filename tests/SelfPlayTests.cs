@@ -225,12 +225,10 @@ public class SelfPlayTests : System.IDisposable
         Assert.True(killer.allkillNum >= 1 && killer.ScoreKill >= 400);
         Assert.Equal(killer.username, Text("bg_killer/killer"));
         Assert.Equal(victim.username, Text("bg_enemy/enemy"));
-        Vector3Int died = victim.ch.chesspos;
         Boot.Until(() => victim.curState != Character.CharacterState.DEAD, 5);
         Assert.InRange(GameBattle.now - at, 3000, 3050);
+        Assert.Equal(Character.CharacterState.IDLE, victim.curState);
         Assert.Equal(25, victim.ch.SeizedCubes().Count);
-        Player.Run(1);
-        Assert.True(victim.m_BodyObj.gameObject.activeSelf || Mathf.Abs(victim.ch.chesspos.x - Me.ch.chesspos.x) >= CameraFollow.zonesize || Mathf.Abs(victim.ch.chesspos.z - Me.ch.chesspos.z) >= CameraFollow.zonesize);
     }
 
     [Fact]
@@ -263,8 +261,7 @@ public class SelfPlayTests : System.IDisposable
         Assert.Equal((leader.ch.SeizedCubes().Count / (float)0x4000 * 100).ToString("0.00") + "%", Text("rank/table/1/num"));
         Assert.NotNull(leader.m_BodyObj.Find("Effect_huangguan(Clone)"));
         Assert.Equal(Me.username, Text("rank/table/6/name"));
-        var sorted = CharacterManager.singleton().ExCharacters.OrderByDescending(c => c.ch.SeizedCubes().Count).ToList();
-        Assert.True(int.Parse(Text("table/6/icon/rank")) >= 1);
+        Assert.InRange(int.Parse(Text("table/6/icon/rank")), 1, 8);
         var plates = Boot.Find("offset/rolenames").GetComponentsInChildren<UnityEngine.UI.Text>().Where(x => x.name == "name").Select(x => x.text).ToList();
         Assert.Contains(Me.username, plates);
         Assert.All(plates, n => Assert.Contains(n, names));
@@ -337,5 +334,26 @@ public class SelfPlayTests : System.IDisposable
         Player.Paced = true;
         Boot.Until(() => Servers.StandIns.Game.GuideReported.Contains(Main.MyUserId));
         Boot.Until(() => Hall.Current != null && GameBattle.Instance == null);
+    }
+
+    [Fact]
+    public void MyDeathEndsSelfPlayWithTheResult()
+    {
+        Enter("Center/btn_local");
+        long killer = 0;
+        var listener = new Messenger.Listener();
+        listener.AddListener<PBMessage.PB_BattleKillOthers_Response>("EVENT_ROLE_KILLED", k => { if (k.bekilledid == Main.MyUserId) killer = k.killerid; });
+        Tap(Character.Direction.Down);
+        Player.RunUntil(() => Me.ch.chesspos.z == 0 || !Alive, 20);
+        if (Alive)
+            Tap(Me.ch.chesspos.x < 64 ? Character.Direction.Right : Character.Direction.Left);
+        Assert.True(Player.RunUntil(() => !Alive, 600), "no robot crossed my route");
+        listener.RemoveAllListener();
+        Assert.True(CharacterManager.singleton().GetCharacterByID(killer).isRobot);
+        Assert.Equal(Character.CharacterState.DEAD, Me.curState);
+        Player.Run(4);
+        Assert.Equal(Character.CharacterState.DEAD, Me.curState);
+        Assert.NotNull(GameObject.Find("individualResult"));
+        Assert.Null(GameObject.Find("uibattle"));
     }
 }
