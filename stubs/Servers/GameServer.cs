@@ -100,6 +100,7 @@ namespace Servers
         public List<long> Black = new List<long>();
         public HashSet<long> Follows = new HashSet<long>(), Fans = new HashSet<long>();
         public List<GiftRecord> Received = new List<GiftRecord>();
+        public List<long> Codes = new List<long>();                          // activity codes (type_present codetype) not rewarded yet
         public List<PB_MessageInfo> SysMessages = new List<PB_MessageInfo>();  // kept for the next login
         /// <summary>Battle bests in PB_BattleInfo order (selfday..grouphistory), each {maxscoreall, maxscorerectl, maxscorekill, maxscoreclickcomb, maxnumclick}.</summary>
         public long[][] Battle = Enumerable.Range(0, 9).Select(i => new long[5]).ToArray();
@@ -469,6 +470,7 @@ namespace Servers
                 r.Skins.AddRange(Longs(j["skins"]).DefaultIfEmpty(r.UseSkin));
                 r.Horses.AddRange(Longs(j["horses"]));
                 r.Musics.AddRange(Longs(j["musics"]).DefaultIfEmpty(r.UseMusic));
+                r.Codes.AddRange(Longs(j["codes"]));
                 if (!r.Skins.Contains(r.UseSkin)) r.Skins.Add(r.UseSkin);
                 if (r.UseHorse != 0 && !r.Horses.Contains(r.UseHorse)) r.Horses.Add(r.UseHorse);
                 if (!r.Musics.Contains(r.UseMusic)) r.Musics.Add(r.UseMusic);

@@ -357,7 +357,7 @@ public class WinOtherPlayer : Window
 
         //  解锁皮肤
         transform.Find("Mid/Account/person_info/bottom_bg/skin_unlock/all").GetComponent<Text>().text = "/ " + Config.RoleItem.getRoleItemCount();
-        if (User.Current.CurrentRole.packageinfo.skins.Count == Config.RoleItem.getRoleItemCount())
+        if (friend.skin == Config.RoleItem.getRoleItemCount())
         {
             widgeDir.GetComponent<Text>("has").GetComponent<Text>().color = widgeDir.GetComponent<Text>("has").transform.parent.Find("all").GetComponent<Text>().color;
         }

@@ -70,6 +70,7 @@ namespace Model
 
             //收到守护赠送
             Main.gameClient.Handlers.Add(PBMessage.PBMessageID.MSG_AWARDPLAYER_NOTIFY, OnAward);
+            Main.gameClient.Handlers.Add(PBMessage.PBMessageID.MSG_ACTIVITYCODE_REWARD_NOTIFY, p => Main.Instance.StartCoroutine(WindowManager.ShowTip(p.DecodePB<PBMessage.PB_ActivityCodeReward_Notify>().rewards.ConvertAll(r => new Config.RewradCodeItem { equiptype = r.objtype, objectid = r.objid, number = r.objnum }))));
         }
 
         /// <summary>
@@ -88,6 +89,7 @@ namespace Model
             Main.gameClient.Handlers.Remove(PBMessage.PBMessageID.MSG_WEEK_CLOCK_NOTIFY);
             Main.gameClient.Handlers.Remove(PBMessage.PBMessageID.MSG_SEASON_REWARD_NOTIFY);
             Main.gameClient.Handlers.Remove(PBMessage.PBMessageID.MSG_AWARDPLAYER_NOTIFY);
+            Main.gameClient.Handlers.Remove(PBMessage.PBMessageID.MSG_ACTIVITYCODE_REWARD_NOTIFY);
 
             if (worldmsg != null)
             {

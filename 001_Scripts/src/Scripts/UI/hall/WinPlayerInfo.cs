@@ -380,7 +380,7 @@ public class WinPlayerInfo : Window
 
 		_button_cn_close = transform.Find("ChangeName/cn_bg/cn_close");
 		_button_cn_change = transform.Find("ChangeName/cn_bg/cn_change");
-		_inputF_cn_inputname = transform.Find("ChangeName/cn_bg").GetComponentInChildren<InputField>();
+		_inputF_cn_inputname = transform.Find("ChangeName/cn_bg").GetComponentInChildren<InputField>(true);
 		_inputF_cn_inputname.onValueChanged.AddListener(OnByteLimit);
 		_button_cn_close.GetComponent<Button>().onClick.AddListener(OnClickCNClose);
 		_button_cn_change.GetComponent<Button>().onClick.AddListener(OnClickCNChange);
@@ -487,7 +487,7 @@ public class WinPlayerInfo : Window
 		widgeDir.GetComponent<Text>("name_text").GetComponent<Text>().text = Model.User.Current.CurrentRole.name;
 		widgeDir.GetComponent<Text>("id_text").GetComponent<Text>().text ="ID：" + Model.User.Current.CurrentRole.roleid.ToString();
 		widgeDir.GetComponent<Text>("num_text_praise").GetComponent<Text>().text = Model.User.Current.CurrentRole.baseinfo.thumbuptime.ToString();
-		if(Model.User.Current.CurrentRole.weekcardtime > ChatMessage.DateTimeToUnixTimestamp(System.DateTime.Now))
+		if(Model.User.Current.CurrentRole.baseinfo.weekcardtime > ChatMessage.DateTimeToUnixTimestamp(System.DateTime.Now))
         {
 			gl.maxValue = Config.Parameter.GetItem(21).value1;
 			gl.transform.Find("num").GetComponent<Text>().text = Model.User.Current.CurrentRole.baseinfo.goldtoday.ToString() + " /"
@@ -774,7 +774,7 @@ public class WinPlayerInfo : Window
 			}
 			if(cost)
             {
-				cost.GetComponentInChildren<Text>().alignment = TextAnchor.MiddleCenter;
+				cost.GetComponentInChildren<Text>(true).alignment = TextAnchor.MiddleCenter;
 			}
         }
         else
@@ -796,13 +796,13 @@ public class WinPlayerInfo : Window
 			}
 			if (cost)
 			{
-				cost.GetComponentInChildren<Text>().alignment = TextAnchor.MiddleRight;
+				cost.GetComponentInChildren<Text>(true).alignment = TextAnchor.MiddleRight;
 			}
 		}
 
 		if (cost)
         {
-			cost.GetComponentInChildren<Text>().text = desci;
+			cost.GetComponentInChildren<Text>(true).text = desci;
 		}
 		Transform cName = transform.Find("ChangeName");
 		if (cName)

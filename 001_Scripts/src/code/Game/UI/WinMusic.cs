@@ -469,7 +469,7 @@ public class WinMusic : Window
         }
 
         using (WWW www = new WWW(string.Format("{0}/{1}/{2}/{3}",
-            serverVersion.downloadServer, serverVersion.resBaseURL, Updater.cachedVersion.resVersion, musicinfo.path)))
+            serverVersion.downloadServer, serverVersion.resBaseURL, serverVersion.resVersion, musicinfo.path)))
         {
             Debug.LogFormat("下载音乐: {0}", www.url);
             var downloadingtip = WindowManager.ShowTip("下载中", string.Format("已完成{0}%", (int)(www.progress * 100)), 0);
@@ -565,6 +565,7 @@ public class WinMusic : Window
 
     void OnClickNotHaveMusic(bool value)
     {
+        PlayerPrefs.SetInt(save_not_have_music_btn, value ? 1 : 0);
         int itemCount = music_list.childCount;
         for (int i = 1; i < itemCount; ++i)
         {

@@ -475,7 +475,8 @@ public class WinRank : Window
         if (currMenuState != (RANK_TYPE)resp.type)
         {
             currMenuState = (RANK_TYPE)resp.type;
-            OnClickRankMenu(currMenuState);
+            setMenuButton(resp.type % 10 == 0, resp.type % 10 == 1, resp.type % 10 == 2, resp.type % 10 == 3);
+            SetRankInFoStyle(currMenuState);
         }
         //收到數據 先保存一次
         SaveRankData(currMenuState, resp.ranks, resp.selfrank);
