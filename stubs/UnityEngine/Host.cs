@@ -154,9 +154,13 @@ namespace UnityEngine.Host
             var exact = all.Where(g => PathOf(g) == path).ToList();
             return exact.Count > 0 ? exact : all.Where(g => PathOf(g).EndsWith("/" + path, StringComparison.Ordinal)).ToList();
         }
+        // "PATH#N": the Nth (from 1, screen order) of several objects with that path, e.g. clones of one template
         static GameObject Resolve(string path, out string error)
         {
+            int hash = path.LastIndexOf('#'), n = 0;
+            if (hash > 0 && int.TryParse(path.Substring(hash + 1), out n)) path = path.Substring(0, hash);
             var c = Candidates(path);
+            if (n > 0) c = c.Skip(n - 1).Take(1).ToList();
             error = c.Count == 1 ? null : c.Count == 0 ? $"error: no active object '{path}'\n"
                 : $"error: ambiguous path '{path}': {string.Join(", ", c.Take(8).Select(PathOf))}{(c.Count > 8 ? ", ..." : "")}\n";
             return c.Count == 1 ? c[0] : null;
