@@ -24,12 +24,31 @@ namespace Servers
             {
                 if (Game != null)
                     return;
+                if (Answers(GameServer.Port))
+                {
+                    // a second launcher (a second player): the stand-ins of the first one answer it
+                    Log("[stand-ins] 127.0.0.1:" + GameServer.Port + " answers already: using the stand-ins started there");
+                    return;
+                }
                 var game = new GameServer();
                 game.Start();
                 WebHosts.Start();
                 Battle = new BattleServer();
                 Battle.Start();
                 Game = game;
+            }
+        }
+
+        static bool Answers(int port)
+        {
+            try
+            {
+                using (var c = new System.Net.Sockets.TcpClient())
+                    return c.ConnectAsync(GameServer.Host, port).Wait(500) && c.Connected;
+            }
+            catch (Exception)
+            {
+                return false;
             }
         }
 
