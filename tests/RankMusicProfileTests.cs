@@ -18,13 +18,6 @@ public class RankMusicProfileTests
 
     static bool Active(string path) => GameObject.Find(path) != null;
 
-    // a new start: the last run's Main (never destroyed in a real app) leaves its listeners in the static Messenger
-    static void Enter(string account)
-    {
-        ((System.Collections.IDictionary)typeof(Messenger).GetField("eventTable", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null)).Clear();
-        Hall.Enter(account, "123456");
-    }
-
     static T Server<T>(Func<GameServer, T> f) { lock (StandIns.Game.Lock) return f(StandIns.Game); }
 
     static RoleData RoleOf(string name) => Server(g => g.RoleByName(name));
@@ -59,7 +52,7 @@ public class RankMusicProfileTests
     [Fact]
     public void RankMenusWorldAndFriendsWithTheSelfRow()
     {
-        Enter("seed_lanxin");
+        Hall.Enter("seed_lanxin");
         Click("hall/Rank");
         Boot.Until(() => Active("rank/Mid/bg/Rank/frame/self") && Hall.Text("frame/self/name") == "蓝心");
         var world = RoleOf("蓝心");
@@ -95,7 +88,7 @@ public class RankMusicProfileTests
     {
         string name = NewName();
         string persistent = null;
-        Enter(name);
+        Hall.Enter(name);
         persistent = Application.persistentDataPath;
         Click("hall/Bottom/background/Music");
         Boot.Until(() => Active("music_list/15/music_title"));
@@ -141,7 +134,7 @@ public class RankMusicProfileTests
     public void OwnProfileTabsAvatarWeekCardCapAndLogout()
     {
         string name = NewName();
-        Enter(name);
+        Hall.Enter(name);
         var role = RoleOf(name);
         StandIns.Game.SendTo(role.Id, PBMessageID.MSG_WEEKCARD_NOTIFY, new PB_Response { userdata = GameServer.Now + 86400 * 7 });
         Player.Run(0.5f);
@@ -174,7 +167,7 @@ public class RankMusicProfileTests
     public void RenameFreeOnceTakenNameRefused()
     {
         string name = NewName(), next = NewName();
-        Enter(name);
+        Hall.Enter(name);
         OpenProfile();
         Click("name&id/change_name");
         Assert.Equal("首次改名免费哦", Hall.Text("cn_cost/cost"));
@@ -194,7 +187,7 @@ public class RankMusicProfileTests
         string name = NewName(), second = NewName(), third = NewName();
         var role = Before(name);
         lock (StandIns.Game.Lock) { role.IfCn = false; role.Items[GameServer.RenameCard] = 1; }
-        Enter(name);
+        Hall.Enter(name);
         OpenProfile();
         Click("name&id/change_name");
         Assert.Equal("本次改名会消耗一张改名卡", Hall.Text("cn_cost/cost"));
@@ -216,7 +209,7 @@ public class RankMusicProfileTests
     public void AnotherPlayerFromTheGuardListWithHisSkinsAndRecords()
     {
         string name = NewName();
-        Enter(name);
+        Hall.Enter(name);
         using var b = Giver(name, 15000001);
         var other = RoleOf(b.LoginData.baseinfo.name);
         lock (StandIns.Game.Lock)
@@ -246,7 +239,7 @@ public class RankMusicProfileTests
         string name = NewName();
         Before(name);
         using var b = Giver(name, 15000001);
-        Enter(name);
+        Hall.Enter(name);
         OpenProfile();
         Boot.Until(() => Active("IndependentUI/ondestory/Text"));
         Assert.Equal("收到了来自" + b.LoginData.baseinfo.name + "的玫瑰花X 1", Hall.Text("IndependentUI/ondestory/Text"));
@@ -272,7 +265,7 @@ public class RankMusicProfileTests
     public void ThumbUpCountsAndTipsOnAResultScreen()
     {
         string name = NewName();
-        Enter(name);
+        Hall.Enter(name);
         using var b = new PlayerClient();
         b.Login(NewName(), "123456");
         long me = RoleOf(name).Id;
@@ -293,7 +286,7 @@ public class RankMusicProfileTests
     public void CodeRewardTipsOnTheRewardNotify()
     {
         string name = NewName();
-        Enter(name);
+        Hall.Enter(name);
         lock (StandIns.Game.Lock) StandIns.Game.RedeemCode(RoleOf(name), 2);
         Boot.Until(() => Active("WindowManager/玫瑰花"));
         Assert.Equal("玫瑰花 + 5", GameObject.Find("WindowManager/玫瑰花").GetComponentInChildren<Text>().text);

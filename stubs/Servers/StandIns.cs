@@ -1,5 +1,5 @@
 // Stand-in for the outside servers of the game (game server, web hosts): starts and stops them, all on 127.0.0.1.
-// The launcher and the tests call StandIns.Start(); a second call does nothing.
+// The launcher and the tests call StandIns.Start(); a second call does nothing, nor does a second launcher (it joins the first one's).
 using System;
 using System.IO;
 
@@ -24,31 +24,20 @@ namespace Servers
             {
                 if (Game != null)
                     return;
-                if (Answers(GameServer.Port))
+                var game = new GameServer();
+                try
                 {
-                    // a second launcher (a second player): the stand-ins of the first one answer it
-                    Log("[stand-ins] 127.0.0.1:" + GameServer.Port + " answers already: using the stand-ins started there");
+                    game.Start();
+                }
+                catch (System.Net.Sockets.SocketException)
+                {
+                    Log("[stand-ins] 127.0.0.1:" + GameServer.Port + " is in use: this launcher joins the stand-ins another launcher runs");
                     return;
                 }
-                var game = new GameServer();
-                game.Start();
                 WebHosts.Start();
                 Battle = new BattleServer();
                 Battle.Start();
                 Game = game;
-            }
-        }
-
-        static bool Answers(int port)
-        {
-            try
-            {
-                using (var c = new System.Net.Sockets.TcpClient())
-                    return c.ConnectAsync(GameServer.Host, port).Wait(500) && c.Connected;
-            }
-            catch (Exception)
-            {
-                return false;
             }
         }
 
