@@ -18,9 +18,7 @@ public class RankMusicProfileTests
 
     static bool Active(string path) => GameObject.Find(path) != null;
 
-    static T Server<T>(Func<GameServer, T> f) { lock (StandIns.Game.Lock) return f(StandIns.Game); }
-
-    static RoleData RoleOf(string name) => Server(g => g.RoleByName(name));
+    static RoleData RoleOf(string name) { lock (StandIns.Game.Lock) return StandIns.Game.RoleByName(name); }
 
     static void OpenProfile()
     {
@@ -55,18 +53,18 @@ public class RankMusicProfileTests
         Hall.Enter("seed_lanxin");
         Click("hall/Rank");
         Boot.Until(() => Active("rank/Mid/bg/Rank/frame/self") && Hall.Text("frame/self/name") == "蓝心");
-        var world = RoleOf("蓝心");
+        var me = RoleOf("蓝心");
         Assert.Equal("节奏大师", Hall.Text("frame_layout/100003/name"));
         Assert.Equal("1", Hall.Text("frame_layout/100003/order_bg/order"));
         Assert.Equal("段位", Hall.Text("frame_head/num_type"));
 
         Click("ToggleGroup/skin");
-        Boot.Until(() => Hall.Text("frame/self/num") == "" + world.Skins.Count);
+        Boot.Until(() => Hall.Text("frame/self/num") == "" + me.Skins.Count);
         Assert.Equal("皮肤", Hall.Text("frame_head/num_type"));
         Assert.True(Active("ToggleGroup/skin/yes") && !Active("ToggleGroup/rank_promotion/yes"));
 
         Click("ToggleGroup/limit_game_time_score");
-        Boot.Until(() => Hall.Text("frame/self/num") == "" + world.Battle[5][0]);
+        Boot.Until(() => Hall.Text("frame/self/num") == "" + me.Battle[5][0]);
         Assert.Equal("最高积分", Hall.Text("frame_head/num_type"));
 
         Click("Mid/bg/switch");                        // friends: the user and his friends, numbered by the client
