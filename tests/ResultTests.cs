@@ -133,6 +133,63 @@ public class ResultTests : System.IDisposable
     }
 
     [Fact]
+    public void TheSingleResultShowsRanksRecordsAndRhythmAddsAFriendThumbsUpSharesAndReturns()
+    {
+        BattleServer.GameTimeMs = 1500;
+        BattleServer.CountdownMs = 200;
+        StandIns.Start();
+        using (var mate = new PlayerClient())
+        {
+            long mateId = mate.Login("resultmate" + ++accounts, "123456").baseinfo.userid;
+            mate.Send(PBMessageID.MSG_MATCHJOIN_REQUEST, new PB_MatchJoin_Request { jointype = 1 });
+            Assert.NotNull(mate.WaitFor(PBMessageID.MSG_MATCHJOIN_RESPONSE));
+            Enter("Center/btn_single", false);
+            var music = MusicStepManager.Instance();
+            float beat = music.MusicStartTime + music.MusicStepTime * (Mathf.FloorToInt((Time.time - music.MusicStartTime) / music.MusicStepTime) + 1);
+            Player.RunUntil(() => Time.time >= beat - 0.01f, 2);
+            Player.Execute("key W");
+            AwaitResult("btn_next");
+            Player.Execute("click body/btn_next");
+            Boot.Until(() => On("upgradeResult/body/btn_next"));
+            Player.Execute("click body/btn_next");
+            Boot.Until(() => On("result_count"));
+            var ranks = Result.ranks;
+            Assert.Equal(5, ranks.Count);
+            for (int i = 0; i < ranks.Count; i++)
+                Assert.Equal(new[] { ranks[i].name, (i + 1).ToString(), ranks[i].allscore.ToString(), ranks[i].allgold.ToString() },
+                    new[] { "name", "rank/Text", "record", "gold/Text" }.Select(x => Text("rank_panel/player" + i + "/" + x)));
+            int row = ranks.FindIndex(x => x.roleid == mateId), me = ranks.FindIndex(x => x.roleid == Main.MyUserId);
+            Assert.Null(GameObject.Find("rank_panel/player" + me + "/power"));
+            Player.Execute("click rank_panel/player" + row + "/power");
+            Boot.Until(() => Model.User.Current.CurrentRole.friends.ContainsKey(mateId));
+            Player.Execute("click rank_panel/player" + row + "/commend");
+            var thumb = mate.WaitFor(PBMessageID.MSG_SOCIAL_THUMBUP_NOTIFY);
+            Assert.Equal(Me.username, thumb.DecodePB<PB_ThumbUp_Notify>().name);
+            Assert.False(GameObject.Find("rank_panel/player" + row + "/commend").GetComponent<UnityEngine.UI.Button>().enabled);
+
+            Player.Execute("click personal_record");
+            Assert.Null(GameObject.Find("Mid/all_rank_panel"));
+            Assert.Equal(new[] { Result.player.allscore, Result.player.score_cube, Result.player.score_click, Result.player.score_kill }.Select(x => x.ToString()),
+                new[] { "total_score", "volume_score", "hit_score", "kill_score" }.Select(x => Text("personal_record_panel/" + x + "/Text")));
+            Player.Execute("click rhythm_count");
+            Assert.Equal("100.00%", Text("account_panel/perfect/number"));
+            Assert.Equal("1", Text("account_panel/hit/number"));
+            Assert.NotNull(GameObject.Find("account_panel/hit/record"));
+            Assert.Equal("00:00:" + Result.battletime.ToString("00"), Text("account_panel/time/number"));
+
+            Player.Execute("click Mid/share");
+            Boot.Until(() => On("share1"));
+            Player.Execute("click share1/bg/share");
+            Assert.Equal("我在勇士冲冲冲里获得第" + (me + 1) + "名, 得分0!", ShareSDK.Bridge.ShareSDKBridge.LastShared.text);
+            Player.Run(0.1f);
+            Assert.Null(GameObject.Find("share1"));
+            Player.Execute("click Mid/return");
+            Boot.Until(() => Hall.Current != null && GameBattle.Instance == null);
+            Assert.Contains(Model.User.Current.CurrentRole.lastPlayer, f => f.roleid == mateId);
+        }
+    }
+
+    [Fact]
     public void TheGuidesRhythmResultsShowTheTapsSharesThenReplayStartsSelfPlayAndReturnGoesHome()
     {
         PlayGuide();
