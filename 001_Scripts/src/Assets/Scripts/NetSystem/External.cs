@@ -107,6 +107,7 @@ namespace Battle
 			Main.Instance.gameObject.GetComponent<AudioSource>().Play();
 			m_stepCount = 0;
 			MusicStartTime=Time.time;
+			if (Coroutine_RecordStepCount != null) StopCoroutine(Coroutine_RecordStepCount);
 			Coroutine_RecordStepCount = StartCoroutine(RecordStepCount());
 		}
 
