@@ -222,7 +222,7 @@ public class WinTeam : Window
 
     void OnClickChat()
     {
-        WindowManager.CreateWindow("ui", "chat", typeof(WinChat), null);
+        if (WindowManager.Container.GetComponentInChildren<WinChat>() == null) WindowManager.CreateWindow("ui", "chat", typeof(WinChat), null);
     }
 
     private void ShowTeamRole(PB_MatchTeamInfo rr)
@@ -854,7 +854,7 @@ public class WinTeam : Window
                 friendList.Remove(rr.friendinfo.userid);
             }
         }
-        else if (rr.changetype == (long)FRIENDCHANGESTATE.CHANGF_TYPE_LOGIN)
+        else if (rr.changetype == (long)FRIENDCHANGESTATE.CHANGF_TYPE_LOGIN && !friendList.ContainsKey(rr.friendinfo.userid))
         {
             Transform item = Clone(friendItemClone, false);
             AddFriendItem(rr.friendinfo, item);
