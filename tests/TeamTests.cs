@@ -208,6 +208,7 @@ public class TeamTests : IDisposable
     public void LeaderMatchesWaitsCancelsAndAMatchOpensTheBattle()
     {
         TeamPlay.CreateTeam("seed_lanxin");
+        StandIns.Game.MatchSeconds = 2;
         using (var xinghe = TeamPlay.Other("seed_xinghe"))
         {
             xinghe.Send(PBMessageID.MSG_JOINTEAM_REQUEST, new PB_Request { userdata = TeamPlay.LaunchersTeam });

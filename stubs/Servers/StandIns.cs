@@ -1,5 +1,5 @@
 // Stand-in for the outside servers of the game (game server, web hosts): starts and stops them, all on 127.0.0.1.
-// The launcher and the tests call StandIns.Start(); a second call does nothing.
+// The launcher and the tests call StandIns.Start(); a second call does nothing, and a second launcher uses the servers of the first.
 using System;
 using System.IO;
 
@@ -22,7 +22,15 @@ namespace Servers
                 if (Game != null)
                     return;
                 var game = new GameServer();
-                game.Start();
+                try
+                {
+                    game.Start();
+                }
+                catch (System.Net.Sockets.SocketException e) when (e.SocketErrorCode == System.Net.Sockets.SocketError.AddressAlreadyInUse)
+                {
+                    Log("[stand-ins] " + GameServer.Host + ":" + GameServer.Port + " is taken: a second launcher plays on the first one's servers");
+                    return;
+                }
                 WebHosts.Start();
                 Game = game;
             }

@@ -17,9 +17,10 @@ namespace Servers
         /// <summary>The battle server's address put in the rooms (the battle server stand-in listens there).</summary>
         public const string BattleServerAddr = "127.0.0.1:39100";
         /// <summary>How long a team waits in the match queue before the matching teams are put in a room.</summary>
-        public double MatchSeconds = 3;
+        public double MatchSeconds = 10;
         /// <summary>Battle rooms made by team matches: token → the teams (group 1..3 in this order).</summary>
         public readonly Dictionary<string, List<Team>> Rooms = new Dictionary<string, List<Team>>();
+        readonly Dictionary<long, int> matchRuns = new Dictionary<long, int>();   // team id → its latest match start (a cancelled wait ends no later one)
 
         [Area]
         void TeamArea()
@@ -56,14 +57,18 @@ namespace Servers
                 SendTo(id, opcode, body);
         }
 
-        /// <summary>Takes the role out of its team; the first one left leads; the rest get 21008. False when it had no team.</summary>
+        /// <summary>Takes the role out of its team (a match goes on without it); the first one left leads; the rest get 21008. False when it had no team.</summary>
         bool LeaveTeam(RoleData r)
         {
             var t = TeamOf(r);
             r.TeamId = 0;
             if (t == null)
                 return false;
-            StopMatch(t);
+            if (r.PlayState == 4)
+            {
+                r.PlayState = 0;
+                Presence(r, 2);
+            }
             t.Members.Remove(r.Id);
             if (t.Members.Count == 0)
                 Teams.Remove(t.Id);
@@ -129,7 +134,6 @@ namespace Servers
                 return;
             }
             LeaveTeam(s.Role);
-            StopMatch(t);
             t.Members.Add(s.Role.Id);
             s.Role.TeamId = t.Id;
             s.Send(PBMessageID.MSG_JOINTEAM_RESPONSE, TeamInfo(t));
@@ -150,7 +154,10 @@ namespace Servers
                 return;
             t.Matching = true;
             SetPlayState(t, 4);
-            Task.Delay(TimeSpan.FromSeconds(MatchSeconds)).ContinueWith(_ => { lock (Lock) MatchFound(t); });
+            int run;
+            matchRuns.TryGetValue(t.Id, out run);
+            matchRuns[t.Id] = ++run;
+            Task.Delay(TimeSpan.FromSeconds(MatchSeconds)).ContinueWith(_ => { lock (Lock) if (matchRuns[t.Id] == run) MatchFound(t); });
         }
 
         void OnStopMatch(Session s, NetPacket p)
