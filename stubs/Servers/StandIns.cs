@@ -1,5 +1,5 @@
 // Stand-in for the outside servers of the game (game server, web hosts): starts and stops them, all on 127.0.0.1.
-// The launcher and the tests call StandIns.Start(); a second call does nothing, and a second launcher uses the servers of the first.
+// The launcher and the tests call StandIns.Start(); a second call does nothing, nor does a second launcher (it joins the first one's).
 using System;
 using System.IO;
 
@@ -11,6 +11,9 @@ namespace Servers
 
         /// <summary>The game server (TCP 127.0.0.1:39000), once started.</summary>
         public static GameServer Game { get; private set; }
+
+        /// <summary>The battle server (TCP 127.0.0.1:39100), once started.</summary>
+        public static BattleServer Battle { get; private set; }
 
         /// <summary>Log line sink of all stand-ins (standard error by default; standard output is the screen).</summary>
         public static Action<string> Log = s => Console.Error.WriteLine(s);
@@ -26,12 +29,14 @@ namespace Servers
                 {
                     game.Start();
                 }
-                catch (System.Net.Sockets.SocketException e) when (e.SocketErrorCode == System.Net.Sockets.SocketError.AddressAlreadyInUse)
+                catch (System.Net.Sockets.SocketException)
                 {
-                    Log("[stand-ins] " + GameServer.Host + ":" + GameServer.Port + " is taken: a second launcher plays on the first one's servers");
+                    Log("[stand-ins] 127.0.0.1:" + GameServer.Port + " is in use: this launcher joins the stand-ins another launcher runs");
                     return;
                 }
                 WebHosts.Start();
+                Battle = new BattleServer();
+                Battle.Start();
                 Game = game;
             }
         }
@@ -52,6 +57,7 @@ namespace Servers
                     return;
                 Game.Stop();
                 WebHosts.Stop();
+                Battle.Stop();
                 Game = null;
             }
         }
