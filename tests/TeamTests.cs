@@ -228,6 +228,7 @@ public class TeamTests : IDisposable
             Assert.Equal((long)Battle.BattleType.Group, room.battletype);
             Assert.Null(GameObject.Find("MessageBox"));
             Assert.Equal(Battle.BattleType.Group, Battle.GameBattle.battleType);
+            Boot.Until(() => Battle.GameBattle.Instance != null && Battle.GameBattle.token == room.token);
         }
     }
 }

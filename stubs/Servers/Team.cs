@@ -1,6 +1,6 @@
 // Stand-in for the game server, team area: create (21001), online friends (20505), invite (21009 → 21011 to the friend),
 // join (21003 → 21005 to the others), leave (21006 → 21008 to the rest; also when the connection is gone), match
-// (21012, cancel 21014; after MatchSeconds the matching teams, up to three, get 20002 with one battle room), skill (20126 → 20128
+// (21012, cancel 21014; after MatchSeconds the matching teams, up to three, get 20002 with one battle server room), skill (20126 → 20128
 // to the team), and friend presence (20520 to the online friends when a role logs in or out, starts or stops matching).
 using System;
 using System.Collections.Generic;
@@ -14,12 +14,8 @@ namespace Servers
     public partial class GameServer
     {
         public const int TeamSize = 4;
-        /// <summary>The battle server's address put in the rooms (the battle server stand-in listens there).</summary>
-        public const string BattleServerAddr = "127.0.0.1:39100";
-        /// <summary>How long a team waits in the match queue before the matching teams are put in a room.</summary>
+        /// <summary>How long a team waits in the match queue before the matching teams are put in a battle room.</summary>
         public double MatchSeconds = 10;
-        /// <summary>Battle rooms made by team matches: token → the teams (group 1..3 in this order).</summary>
-        public readonly Dictionary<string, List<Team>> Rooms = new Dictionary<string, List<Team>>();
         readonly Dictionary<long, int> matchRuns = new Dictionary<long, int>();   // team id → its latest match start (a cancelled wait ends no later one)
 
         [Area]
@@ -186,16 +182,14 @@ namespace Servers
             }
         }
 
-        /// <summary>The team's wait is over: it and the other matching teams (up to three) go into one room.</summary>
+        /// <summary>The team's wait is over: it and the other matching teams (up to three, groups 1..3) go into one battle room.</summary>
         void MatchFound(Team t)
         {
             if (!t.Matching || !Teams.ContainsKey(t.Id))
                 return;
             var teams = new List<Team> { t };
             teams.AddRange(Teams.Values.Where(o => o != t && o.Matching && o.Type == t.Type).Take(2));
-            string token = Guid.NewGuid().ToString("N");
-            Rooms[token] = teams;
-            var room = new PB_MatchJoin_Response { roominfo = new PB_BattleRoomInfo { token = token, serveraddr = BattleServerAddr, battletype = t.Type } };
+            var room = new PB_MatchJoin_Response { roominfo = StandIns.Battle.CreateRoom((int)t.Type, teams.Select(x => x.Members.Select(Role).ToList()).ToList()) };
             foreach (var team in teams)
             {
                 team.Matching = false;
