@@ -190,6 +190,69 @@ public class ResultTests : System.IDisposable
     }
 
     [Fact]
+    public void TheTeamResultShowsTheThreeTeamsTheEliminatedOnesAndEachMembersShare()
+    {
+        BattleServer.GameTimeMs = 4000;
+        BattleServer.CountdownMs = 200;
+        StandIns.Start();
+        StandIns.Game.MatchSeconds = 0.2;
+        using (var mate = new PlayerClient())
+        {
+            mate.Login("resultmate" + ++accounts, "123456");
+            CharacterManager.p_Singleton = null;
+            Hall.Enter("result" + ++accounts);
+            Player.Execute("click Center/btn_group");
+            Boot.Until(() => On("member1/name/Text") && Text("member1/name/Text") != "");
+            mate.Send(PBMessageID.MSG_JOINTEAM_REQUEST, new PB_Request { userdata = StandIns.Game.Role(Main.MyUserId).TeamId });
+            Boot.Until(() => On("member2/name/Text") && Text("member2/name/Text") != "");
+            Player.Execute("click right/match_auto");
+            Boot.Until(() => GameBattle.Instance != null && GameBattle.Instance.isGaming, 30);
+            float t = Time.time + 0.3f;
+            foreach (var key in new[] { "W", "D", "S", "A" })
+            {
+                Player.RunUntil(() => Time.time >= t, 2);
+                Player.Execute("key " + key);
+                t += MusicStepManager.Instance().MusicStepTime;
+            }
+            AwaitResult("btn_next");
+            Assert.Equal("队伍排名", Text("body_rate_grade/rank/body_pattern"));
+            Player.Execute("click body/btn_next");
+            Boot.Until(() => On("upgradeResult/body/btn_next"));
+            Assert.StartsWith("团队模式，倔强青铜段位小队排名第" + Result.player.rank, Text("upgradeResult/body/tips"));
+            Player.Execute("click body/btn_next");
+            Boot.Until(() => On("group_count"));
+            var teams = Result.ranks.GroupBy(r => r.rank).OrderBy(g => g.Key).ToList();
+            Assert.Equal(3, teams.Count);
+            Assert.Contains(teams, g => g.Sum(r => r.allscore) == 0);
+            Assert.True(Result.ranks.Where(r => r.groupid == Result.player.groupid).Sum(r => r.allscore) > 0);
+            string[] tabs = { "first_group", "second_group", "third_group" };
+            foreach (var team in teams.OrderBy(g => g.Key != Result.player.rank))
+            {
+                if (team.Key != Result.player.rank)
+                    Player.Execute("click team_rank_panel/rank/" + tabs[team.Key - 1]);
+                Player.Run(0.1f);
+                Assert.NotNull(GameObject.Find("team_rank_panel/rank/" + tabs[team.Key - 1] + "/yes"));
+                long sum = team.Sum(r => r.allscore);
+                var rows = Boot.Find("mask_list/rank_panel").Cast<Transform>().Where(r => r.gameObject.activeSelf).ToList();
+                if (sum == 0)
+                {
+                    Assert.Equal("该队伍已被淘汰", Text("team_rank_panel/out_team"));
+                    Assert.Empty(rows);
+                    continue;
+                }
+                Assert.Equal("", Text("team_rank_panel/out_team"));
+                Assert.Equal(team.Select(r => r.name), rows.Select(r => r.Find("name").GetComponent<UnityEngine.UI.Text>().text));
+                var shares = rows.Select(r => int.Parse(r.Find("devote/Text").GetComponent<UnityEngine.UI.Text>().text.TrimEnd('%'))).ToList();
+                Assert.Equal(100, shares.Sum());
+                Assert.Equal(team.Select(r => (int)System.Math.Round(100.0 * r.allscore / sum)), shares);
+                Assert.Equal(team.Any(r => r.roleid == Main.MyUserId), rows.Any(r => r.Find("myrank").gameObject.activeSelf));
+            }
+            Player.Execute("click Mid/return");
+            Boot.Until(() => Hall.Current != null && GameBattle.Instance == null);
+        }
+    }
+
+    [Fact]
     public void TheGuidesRhythmResultsShowTheTapsSharesThenReplayStartsSelfPlayAndReturnGoesHome()
     {
         PlayGuide();
