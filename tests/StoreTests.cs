@@ -201,8 +201,7 @@ public class StoreTests
         Assert.Equal("使用2个金币袋，获得2000金币", Hall.Text("bg/center/note"));
         Click("bg/bottom/bg/use");
         Tip("使用 金币袋 成功！");
-        Boot.Until(() => Hall.Text("bag/Top/money/number") == "10000");
-        Assert.Equal("已拥有：<color=#fffc00>3</color>", Hall.Text("bg/bottom/own"));
+        Boot.Until(() => Hall.Text("bag/Top/money/number") == "10000" && Hall.Text("bg/bottom/own") == "已拥有：<color=#fffc00>3</color>");
         Assert.Equal("拥有:3", Hall.Text("grid/16000001/num"));
     }
 }
