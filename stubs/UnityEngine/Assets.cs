@@ -255,10 +255,11 @@ namespace UnityEngine
                 ?? cands.FirstOrDefault(t => !t.IsNested) ?? cands[0];
         }
 
-        // one line per object: PATH[: Component ... [inactive] [Text=the rest of the line]]
+        // one line per object: PATH[: Component ... [inactive] [field=child path, an inspector reference] [Text=the rest of the line]]
         internal static List<GameObject> ParseView(string text, string source)
         {
             var roots = new List<GameObject>();
+            var refs = new List<(GameObject go, string field, string path, int line)>();
             int lineNo = 0;
             foreach (var raw in text.Split('\n'))
             {
@@ -284,11 +285,21 @@ namespace UnityEngine
                     string word = rest.Substring(pos, end - pos);
                     pos = end;
                     if (word == "inactive") { go.m_ActiveSelf = false; continue; }
+                    int eq = word.IndexOf('=');
+                    if (eq > 0) { refs.Add((go, word.Substring(0, eq), word.Substring(eq + 1), lineNo)); continue; }
                     var type = ComponentType(word);
                     if (type == null) { Debug.LogWarning($"{source}:{lineNo}: unknown component '{word}'"); continue; }
                     if (typeof(Transform).IsAssignableFrom(type) || go.GetComponent(type) != null) continue;
                     go.AddComponentInternal(type);
                 }
+            }
+            foreach (var (go, field, path, line) in refs)
+            {
+                var comp = go.components.FirstOrDefault(c => c.GetType().GetField(field) != null);
+                var f = comp?.GetType().GetField(field);
+                var target = go.transform.Find(path);
+                if (f == null || target == null) { Debug.LogWarning($"{source}:{line}: can't set '{field}' to '{path}'"); continue; }
+                f.SetValue(comp, f.FieldType == typeof(GameObject) ? target.gameObject : typeof(Transform).IsAssignableFrom(f.FieldType) ? target : (object)target.GetComponent(f.FieldType));
             }
             return roots;
         }

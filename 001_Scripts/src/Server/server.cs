@@ -229,7 +229,7 @@ namespace Model
                 ChatMessage chatmsgRank = new ChatMessage(2, DateTime.Now, string.Format(Config.SysMessage.GetItem(2).content,
                                                                                         Config.PlayerLevel.GetItem(seasonreward.brforelv).describe,
                                                                                          Config.PlayerLevel.GetItem(seasonreward.afterlv).describe));
-                ChatMessage chatmsgGold = new ChatMessage(2, DateTime.Now.AddSeconds(1), string.Format(Config.SysMessage.GetItem(2).content,
+                ChatMessage chatmsgGold = new ChatMessage(2, DateTime.Now.AddSeconds(1), string.Format(Config.SysMessage.GetItem(3).content,
                                                                                                        Config.PlayerLevel.GetItem(seasonreward.brforelv).describe,
                                                                                            rewards.objnum));
                 User.Current.CurrentRole.newsysmessage++;
@@ -612,7 +612,7 @@ namespace Model
                 ChatMessage chatmsgRank = new ChatMessage(2, DateTime.Now, string.Format(Config.SysMessage.GetItem(2).content ,
                                                                                         Config.PlayerLevel.GetItem(msg.brforelv).describe,
                                                                                          Config.PlayerLevel.GetItem(msg.afterlv).describe));
-                ChatMessage chatmsgGold = new ChatMessage(2, DateTime.Now.AddSeconds(1), string.Format(Config.SysMessage.GetItem(2).content,
+                ChatMessage chatmsgGold = new ChatMessage(2, DateTime.Now.AddSeconds(1), string.Format(Config.SysMessage.GetItem(3).content,
                                                                                                        Config.PlayerLevel.GetItem(msg.brforelv).describe,
                                                                                            rewards.objnum));
                 User.Current.CurrentRole.newsysmessage +=2;

@@ -63,7 +63,7 @@ public class MessageList
             List<ChatMessage> temp = new List<ChatMessage>();
             MsgMap.Add(senderinfo.senderInfo.userid, temp);
         }
-        if (!User.Current.CurrentRole.friends.ContainsKey(senderinfo.senderInfo.userid) && !User.Current.CurrentRole.tempfriends.ContainsKey(senderinfo.senderInfo.userid))
+        if (senderinfo.senderInfo.userid != 0 && !User.Current.CurrentRole.friends.ContainsKey(senderinfo.senderInfo.userid) && !User.Current.CurrentRole.tempfriends.ContainsKey(senderinfo.senderInfo.userid))
         {
             Friend newFriend = new Friend();
             newFriend.rolename = senderinfo.senderInfo.name;

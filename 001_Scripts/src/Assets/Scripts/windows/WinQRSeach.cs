@@ -79,6 +79,7 @@ public class WinQRSeach : MonoBehaviour {
 
     void OnClickBack()
     {
+        if (m_webCameraTexture != null) m_webCameraTexture.Stop();
         Destroy(gameObject);
     }
 }

@@ -303,6 +303,10 @@ public class WinPop : MonoBehaviour
             {
                 OnClickSureBlackList();
             });
+            mb.SetButtonMessage(MessageBox.ButtonID.IDCANCEL, () =>
+            {
+                WindowManager.CreateWindow("ui", "report", typeof(WinReport), null, WindowManager.WindowLayer.NormalUI, (obj) => { (obj as WinReport).friend = friend; });
+            });
         }
         else
         {
