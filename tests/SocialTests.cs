@@ -28,7 +28,7 @@ static class Social
         OpenChat();
     }
 
-    // the game's Messenger is static and Main never removes its listeners (the phone never boots twice in one process)
+    // the game's Messenger is static: windows torn down with the last game (after Main) can't remove their listeners
     public static void Fresh() => ((System.Collections.IDictionary)typeof(Messenger).GetField("eventTable", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null)).Clear();
 
     public static void OpenChat()

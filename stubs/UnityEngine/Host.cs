@@ -160,11 +160,9 @@ namespace UnityEngine.Host
             var exact = all.Where(g => PathOf(g) == path).ToList();
             return exact.Count > 0 ? exact : all.Where(g => PathOf(g).EndsWith("/" + path, StringComparison.Ordinal)).ToList();
         }
-        // "PATH#N": the N-th of several objects on that path, in screen order
         static GameObject Resolve(string path, out string error)
         {
-            int hash = path.LastIndexOf('#');
-            var c = hash > 0 && int.TryParse(path.Substring(hash + 1), out int n) && n > 0 ? Candidates(path.Substring(0, hash)).Skip(n - 1).Take(1).ToList() : Candidates(path);
+            var c = Candidates(path);
             error = c.Count == 1 ? null : c.Count == 0 ? $"error: no active object '{path}'\n"
                 : $"error: ambiguous path '{path}': {string.Join(", ", c.Take(8).Select(PathOf))}{(c.Count > 8 ? ", ..." : "")}\n";
             return c.Count == 1 ? c[0] : null;
