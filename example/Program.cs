@@ -24,8 +24,7 @@ namespace GameLauncher
         {
             if (Environment.GetEnvironmentVariable("GAME_HOSTS_LOOPBACK") == null)
                 Environment.SetEnvironmentVariable("GAME_HOSTS_LOOPBACK", "1");
-            if (Environment.GetEnvironmentVariable("GAME_SERVERS") != "0")   // 0: a second player, on the servers another launcher started
-                Servers.StandIns.Start();
+            Servers.StandIns.Start();
             Player.Setup(Path.Combine(RepoRoot(), "001_Scripts", "src", "Assets"), persistentDataPath);
             Time.fixedDeltaTime = 0.05f;
             new GameObject("launcher");
