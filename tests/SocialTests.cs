@@ -286,6 +286,8 @@ public class SocialTests
 
         Social.Do("click player_message");
         Boot.Until(() => GameObject.Find("player_info") != null);
+        var profile = GameObject.Find("player_info").GetComponent<WinOtherPlayer>().friend;
+        Assert.Equal((100003L, "节奏大师", 208L), (profile.roleid, profile.rolename, profile.praise));
         Assert.Null(GameObject.Find("popwindow"));
 
         Social.Popup("temp(Clone)");
