@@ -28,7 +28,7 @@ static class Social
         OpenChat();
     }
 
-    // the game's Messenger is static: windows torn down with the last game (after Main) can't remove their listeners
+    // the game's Messenger is static: windows torn down with a game (after Main, whose OnDestroy nulls gameClient) keep their listeners
     public static void Fresh() => ((System.Collections.IDictionary)typeof(Messenger).GetField("eventTable", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null)).Clear();
 
     public static void OpenChat()
@@ -86,8 +86,10 @@ static class Social
     static byte[] BE(uint v) => new[] { (byte)(v >> 24), (byte)(v >> 16), (byte)(v >> 8), (byte)v };
 }
 
-public class SocialTests
+public class SocialTests : IDisposable
 {
+    public void Dispose() => Social.Fresh();   // no listener of this test's windows outlives it
+
     [Fact]
     public void ContactListTabsShowRecentContactsAllFriendsAndLockedGroupChat()
     {

@@ -1,4 +1,4 @@
-// Stand-in for the game server, social area: search and player cards (20040 → 20006), chat relay (20507 → 20508, 20509 to
+// Stand-in for the game server, social area (the search, 20040 → 20006, is Profile.cs's): chat relay (20507 → 20508, 20509 to
 // the receiver when online), friends (one-way: adding follows the player), remarks, settings, black lists and reports per role,
 // the "X added you" system message (20600 channel 1 msgid 1, kept for the next login when offline) and presence (20520).
 using System.Collections.Generic;
@@ -15,7 +15,6 @@ namespace Servers
         [Area]
         void SocialArea()
         {
-            On(PBMessageID.MSG_GET_OTHERUSERDATA_REQUEST, OnOtherInfo);
             On(PBMessageID.MSG_SENDCHATMESSAGE_REQUEST, OnChat);
             On(PBMessageID.MSG_ADDFRIEND_REQUEST, OnAddFriend);
             On(PBMessageID.MSG_DELFRIEND_REQUEST, OnDelFriend);
@@ -35,23 +34,6 @@ namespace Servers
             foreach (var o in OnlineRoles)
                 if (o.Friends.ContainsKey(r.Id))
                     SendTo(o.Id, PBMessageID.MSG_FRIENDCHANGESTATE_NOTIFY, new PB_FriendStateNotify { changetype = changetype, friendinfo = FriendInfo(r, o.Friends[r.Id]) });
-        }
-
-        /// <summary>By id or name; requestType 0 a search card, 1 the full profile.</summary>
-        void OnOtherInfo(Session s, NetPacket p)
-        {
-            var req = p.DecodePB<PB_GetOtherPlayerInfo_Request>();
-            string key = (req.data ?? "").Trim();
-            long id;
-            var r = long.TryParse(key, out id) ? Role(id) : null;
-            if (r == null)
-                r = RoleByName(key);
-            if (r == null)
-            {
-                s.Send(PBMessageID.MSG_ROLEDATA_RESPONSE, null, Err.NotFound);
-                return;
-            }
-            s.Send(PBMessageID.MSG_ROLEDATA_RESPONSE, OtherInfo(r, req.requestType));
         }
 
         void OnChat(Session s, NetPacket p)
