@@ -107,6 +107,7 @@ namespace Battle
 			Main.Instance.gameObject.GetComponent<AudioSource>().Play();
 			m_stepCount = 0;
 			MusicStartTime=Time.time;
+			if (Coroutine_RecordStepCount != null) StopCoroutine(Coroutine_RecordStepCount);
 			Coroutine_RecordStepCount = StartCoroutine(RecordStepCount());
 		}
 
@@ -214,7 +215,7 @@ namespace Battle
 			};
 
 			// 战斗回放流程不操作 
-			if (GameBattle.battleType != BattleType.Play && GameBattle.battleType != BattleType.Guide)
+			if (GameBattle.battleType != BattleType.Play && GameBattle.battleType != BattleType.Guide && GameBattle.battleType != BattleType.Local)
 			{
 				GameBattle.Instance.myRoleCurFrameCommands.Add(com);
 				com.ExecuteLocal();
