@@ -165,6 +165,7 @@ public class WinSocialContact : Window
             infoclone.Find("more1/Text").GetComponent<Text>().text = "取消拉黑"; 
             infoclone.Find("more").gameObject.SetActive(false);
         }
+        SociaInfoList.ForEach(x => Destroy(x.tran.gameObject));
         SociaInfoList.Clear();
         for (int i = 0; i < rr.roles.Count; i++)
         {
@@ -357,6 +358,6 @@ public class WinSocialContact : Window
 
     private void sendSocialContactData(int type)
     {
-        Main.gameClient.SendPacket(Net.NetPacket.NewPBPacket(PBMessageID.MSG_LOGIN_REQUEST, new PB_Request() { userdata = type }));
+        Main.gameClient.SendPacket(Net.NetPacket.NewPBPacket(PBMessageID.MSG_SOCIAL_GETSOCIAL_REQUEST, new PB_Request() { userdata = type }));
     }
 }

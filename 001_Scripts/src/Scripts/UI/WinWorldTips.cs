@@ -133,6 +133,7 @@ public class WinWorldTips : MonoBehaviour
         if (gameObject.activeSelf == false)
         {
             gameObject.SetActive(true);
+            ShowMoveNoticeCoroutine = this.StartCoroutine(ShowMoveNotice());
         }
         submit_problem_notice_rect.anchoredPosition3D = Vector3.zero;
         lastmsgtime = ms.time;

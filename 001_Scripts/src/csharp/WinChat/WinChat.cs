@@ -591,6 +591,15 @@ public class WinChat : Window {
 		Button qrbtn = makefriend_window.Find ("mw_bg/mw_right/operation_buttons").GetComponentsInChildren<Button> () [0];
 		(qrbtn.onClick).RemoveAllListeners ();
 		qrbtn.onClick.AddListener (CallQRCode);
+		Button socialbtn = makefriend_window.Find ("mw_bg/mw_right/operation_buttons").GetComponentsInChildren<Button> () [2];
+		(socialbtn.onClick).RemoveAllListeners ();
+		socialbtn.onClick.AddListener (CallSocialContact);
+	}
+
+	void CallSocialContact ()
+	{
+		if (!WindowManager.Container.GetComponentInChildren<WinSocialContact> ())
+			WindowManager.CreateWindow ("ui","socialcontact", typeof(WinSocialContact), null, WindowManager.WindowLayer.NormalUI);
 	}
 
 	void CallQRCode ()
