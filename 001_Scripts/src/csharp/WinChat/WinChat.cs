@@ -591,7 +591,7 @@ public class WinChat : Window {
 		Button qrbtn = makefriend_window.Find ("mw_bg/mw_right/operation_buttons").GetComponentsInChildren<Button> () [0];
 		(qrbtn.onClick).RemoveAllListeners ();
 		qrbtn.onClick.AddListener (CallQRCode);
-		Button socialbtn = makefriend_window.Find ("mw_bg/mw_right/operation_buttons").GetComponentsInChildren<Button> () [2];
+		Button socialbtn = makefriend_window.Find ("mw_bg/mw_right/operation_buttons").GetComponentsInChildren<Button> () [3];
 		(socialbtn.onClick).RemoveAllListeners ();
 		socialbtn.onClick.AddListener (CallSocialContact);
 	}
