@@ -9,17 +9,17 @@ using Xunit;
 // World messages (hall World), the hall ticker and the follow/fans/black list window, from the hall as a player uses them.
 public class WorldSocialTests
 {
-    // fresh servers; and the listeners a previous boot's Main left in the static Messenger (it answered each login again)
-    static void Fresh()
-    {
-        StandIns.Reset();
-        ((System.Collections.IDictionary)typeof(Messenger).GetField("eventTable", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null)).Clear();
-    }
-
     static WinHall EnterFresh(string account)
     {
-        Fresh();
+        StandIns.Reset();
         return Hall.Enter(account);
+    }
+
+    // closed before the next boot, whose reset destroys Main first: the window's OnDestroy would then fail before dropping its listeners
+    static void CloseWorldMessages()
+    {
+        Player.Execute("click worldmsg/mask/hide");
+        Boot.Until(() => GameObject.Find("worldmsg") == null, 2);
     }
 
     static string[] Rows(string list) =>
@@ -71,6 +71,7 @@ public class WorldSocialTests
             Boot.Until(() => Messages().Length == 4, 5);
         }
         Assert.Equal("来了", Messages()[3]);
+        CloseWorldMessages();
     }
 
     [Fact]
@@ -85,12 +86,13 @@ public class WorldSocialTests
         Boot.Until(() => Tip("您因为发布违规信息而被系统禁言至"), 5);
         Assert.Equal(2, Messages().Length);
         Assert.Equal("×10", Hall.Text("trumphas/num"));
+        CloseWorldMessages();
     }
 
     [Fact]
     public void TickerThatStartedEmptyShowsAndScrollsTheNewestMessageCollapsesAndOpensTheList()
     {
-        Fresh();
+        StandIns.Reset();
         lock (StandIns.Game.Lock)
             StandIns.Game.WorldMessages.Clear();
         Hall.Enter("player01");
@@ -110,6 +112,7 @@ public class WorldSocialTests
         Player.Execute("click hidebc/broadcast");
         Boot.Until(() => GameObject.Find("msghis/msgmask/msglist") != null, 5);
         Assert.Equal(new[] { "周末一起冲王者吧，有意者私聊我" }, Messages());
+        CloseWorldMessages();
     }
 
     [Fact]

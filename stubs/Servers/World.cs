@@ -1,5 +1,5 @@
 // Stand-in for the game server, world area: world (horn) messages 20603 → 20604 + 20600 to every online role (the sender
-// included) + 20202 for the horn spent, 20215 for a muted role; buying a horn (20200 of store type 4 → 20201 + 20202);
+// included) + 20202 for the horn spent, 20215 for a muted role (a horn is bought through ShopBuy.cs, store type 4);
 // follow, fans and black list of the social contact window (20020 → 20021, 20022–20028 → 20023–20029).
 using System.Collections.Generic;
 using System.Linq;
@@ -16,12 +16,6 @@ namespace Servers
         void WorldArea()
         {
             On(PBMessageID.MSG_SEND_WORLDCHAT_REQUEST, OnWorldMessage);
-            On(PBMessageID.MSG_SHOPBUY_REQUEST, (s, p) =>
-            {
-                var req = p.DecodePB<PB_ShopBuy_Request>();
-                if (req.shoptype == 4)
-                    BuyHorn(s, req);
-            });
             On(PBMessageID.MSG_SOCIAL_GETSOCIAL_REQUEST, OnSocialList);
             On(PBMessageID.MSG_SOCIAL_ATTENTION_REQUEST, (s, p) => OnSocialAction(s, p, PBMessageID.MSG_SOCIAL_ATTENTION_RESPONSE));
             On(PBMessageID.MSG_SOCIAL_UNATTENTION_REQUEST, (s, p) => OnSocialAction(s, p, PBMessageID.MSG_SOCIAL_UNATTENTION_RESPONSE));
@@ -48,27 +42,6 @@ namespace Servers
             WorldMessages.Add(msg);
             SendToAll(PBMessageID.MSG_BROADCAST_MESSAGE_NOTIFY, msg);
             ChangeItem(r, Horn, -1);
-        }
-
-        /// <summary>Buys from a store row of type 4 (the horn) at type_store's price; Store's 20200 handler can hand type 4 here.</summary>
-        public void BuyHorn(Session s, PB_ShopBuy_Request req)
-        {
-            var r = s.Role;
-            var row = Tables.Store.FirstOrDefault(x => (long)x.storetype == req.shoptype && x.objectid == req.itemid);
-            if (row == null || req.itemnum < 1)
-            {
-                s.Send(PBMessageID.MSG_SHOPBUY_RESPONSE, null, Err.NoGoods);
-                return;
-            }
-            long cost = row.price * req.itemnum;
-            if (r.Count(row.cost_id) < cost)
-            {
-                s.Send(PBMessageID.MSG_SHOPBUY_RESPONSE, null, row.cost_id == 10000001 ? Err.NoGold : Err.NoDiamond);
-                return;
-            }
-            s.Send(PBMessageID.MSG_SHOPBUY_RESPONSE, new PB_ShopBuy_Response { shoptype = req.shoptype, itemid = req.itemid, itemnum = req.itemnum });
-            ChangeItem(r, row.cost_id, -cost);
-            ChangeItem(r, row.objectid, req.itemnum);
         }
 
         /// <summary>The social list of a type: 0 follows, 1 fans, 2 black list.</summary>
