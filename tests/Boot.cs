@@ -13,6 +13,9 @@ public static class Boot
     {
         string persistent = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(persistent);
+        // The previous test's game is torn down first; its broadcast table goes with it, as with its process.
+        Player.Setup(Path.Combine(GameLauncher.Program.RepoRoot(), "001_Scripts", "src", "Assets"), persistent);
+        ((System.Collections.IDictionary)typeof(Messenger).GetField("eventTable", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null)).Clear();
         GameLauncher.Program.Boot(persistent);
         return persistent;
     }

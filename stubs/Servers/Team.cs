@@ -30,8 +30,6 @@ namespace Servers
             On(PBMessageID.MSG_STOPMATCH_REQUEST, OnStopMatch);
             On(PBMessageID.MSG_SAVESKILLSETTING_REQUEST, OnSaveSkill);
             LoggedOut += (s, r) => LeaveTeam(r);
-            LoggedIn += s => Presence(s.Role, 1);                           // presence: the same as the social area's (issue 5); keep one
-            LoggedOut += (s, r) => { if (!r.Online) Presence(r, 0); };
         }
 
         public Team TeamOf(RoleData r)
@@ -78,13 +76,6 @@ namespace Servers
         }
 
         /// <summary>Tells every online player who has r in its friend list that r's state changed (0 off, 1 on, 2 state).</summary>
-        void Presence(RoleData r, long changetype)
-        {
-            foreach (var o in OnlineRoles)
-                if (o.Friends.ContainsKey(r.Id))
-                    SendTo(o.Id, PBMessageID.MSG_FRIENDCHANGESTATE_NOTIFY, new PB_FriendStateNotify { changetype = changetype, friendinfo = FriendInfo(r, o.Friends[r.Id]) });
-        }
-
         void OnCreateTeam(Session s, NetPacket p)
         {
             var req = p.DecodePB<PB_Request>();
