@@ -15,13 +15,6 @@ public class WorldSocialTests
         return Hall.Enter(account);
     }
 
-    // closed before the next boot, whose reset destroys Main first: the window's OnDestroy would then fail before dropping its listeners
-    static void CloseWorldMessages()
-    {
-        Player.Execute("click worldmsg/mask/hide");
-        Boot.Until(() => GameObject.Find("worldmsg") == null, 2);
-    }
-
     static string[] Rows(string list) =>
         GameObject.Find(list).transform.Cast<Transform>().Where(t => t.gameObject.activeSelf).Select(t => t.name).ToArray();
 
@@ -71,7 +64,6 @@ public class WorldSocialTests
             Boot.Until(() => Messages().Length == 4, 5);
         }
         Assert.Equal("来了", Messages()[3]);
-        CloseWorldMessages();
     }
 
     [Fact]
@@ -86,7 +78,6 @@ public class WorldSocialTests
         Boot.Until(() => Tip("您因为发布违规信息而被系统禁言至"), 5);
         Assert.Equal(2, Messages().Length);
         Assert.Equal("×10", Hall.Text("trumphas/num"));
-        CloseWorldMessages();
     }
 
     [Fact]
@@ -112,7 +103,6 @@ public class WorldSocialTests
         Player.Execute("click hidebc/broadcast");
         Boot.Until(() => GameObject.Find("msghis/msgmask/msglist") != null, 5);
         Assert.Equal(new[] { "周末一起冲王者吧，有意者私聊我" }, Messages());
-        CloseWorldMessages();
     }
 
     [Fact]
