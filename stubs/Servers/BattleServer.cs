@@ -133,6 +133,7 @@ namespace Servers
                 if (!open.Has(role.Id))
                 {
                     var f = Fighter(role.Id, role.Name, role.Lv, role.UseSkin, role.UseIcon, 2 + open.Roles.Count % 9, 0, 0, false);
+                    f.joinframe = open.Frame + 1;   // every client creates the newcomer at the same frame (lockstep)
                     open.Roles.Add(f);
                     SendAll(open, PBMessageID.MSG_BATTLE_RELIVE_NOTIFY, new PB_RoleRelive_Response { roleinfo = f });
                 }
