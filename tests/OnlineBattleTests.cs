@@ -39,10 +39,10 @@ public class OnlineBattleTests : IDisposable
             return Game.WaitFor(PBMessageID.MSG_MATCHJOIN_RESPONSE).DecodePB<PB_MatchJoin_Response>().roominfo;
         }
 
-        public PB_GameInfo_Response Join(PB_BattleRoomInfo room)
+        public PB_GameInfo_Response Join(string token)
         {
             Battle = new PlayerClient(GameServer.Host, BattleServer.Port);
-            Battle.Send(PBMessageID.MSG_LOADBATTLESERVER_REQUEST, new PB_LoadBattleServer_Request { userid = Id, token = room.token });
+            Battle.Send(PBMessageID.MSG_LOADBATTLESERVER_REQUEST, new PB_LoadBattleServer_Request { userid = Id, token = token });
             Assert.Equal(0u, Battle.WaitFor(PBMessageID.MSG_LOADBATTLESERVER_RESPONSE).errcode);
             Battle.Send(PBMessageID.MSG_BATTLE_STARTGAMR_REQUEST, null);
             return Battle.WaitFor(PBMessageID.MSG_BATTLE_STARTGAMR_RESPONSE).DecodePB<PB_GameInfo_Response>();
@@ -104,7 +104,7 @@ public class OnlineBattleTests : IDisposable
         CharacterManager.p_Singleton = null;
         Hall.Enter("online" + ++accounts);
         var rival = NewRival();
-        var info = rival.Join(rival.Match());
+        var info = rival.Join(rival.Match().token);
         Assert.Equal(4, info.fightroles.Count);
         Assert.Equal(3, info.fightroles.Count(f => f.isrobot));
         Player.Execute("click Center/btn_single");
@@ -184,6 +184,165 @@ public class OnlineBattleTests : IDisposable
         }
         Player.Execute("click MessageBox/btn_ok");
         Boot.Until(() => Hall.Current != null && GameBattle.Instance == null);
+    }
+
+    // a room for these teams of players (the game server's roles), each at its start cell when given
+    static BattleRoom OpenRoom(BattleType type, params long[][] teams)
+    {
+        var groups = teams.Select(t => t.Select(id => StandIns.Game.Roles[id]).ToList()).ToList();
+        string token = StandIns.Battle.CreateRoom((int)type, groups).token;
+        lock (StandIns.Battle.Lock)
+            return StandIns.Battle.Rooms[token];
+    }
+
+    static void Place(BattleRoom room, long id, int x, int z)
+    {
+        room.Roles.Single(r => r.userid == id).pos = new PB_IntVector3 { x = x * 100, z = z * 100 };
+    }
+
+    [Fact]
+    public void KillsInARowMakeAMultiKillAndTheKilledReliveThreeSecondsLater()
+    {
+        CharacterManager.p_Singleton = null;
+        Hall.Enter("online" + ++accounts);
+        var r = Enumerable.Range(0, 4).Select(i => NewRival()).ToList();
+        var room = OpenRoom(BattleType.Single, new[] { Main.MyUserId }.Concat(r.Select(x => x.Id)).ToArray());
+        Place(room, Main.MyUserId, 20, 10);
+        for (int i = 0; i < 3; i++)
+            Place(room, r[i].Id, 30 + 10 * i, 30);
+        Place(room, r[3].Id, 64, 20);
+        Player.Execute("click Center/btn_single");
+        foreach (var x in r)
+            x.Join(room.Token);
+        Boot.Until(() => GameBattle.Instance != null && GameBattle.Instance.isGaming && CharacterManager.singleton().ExCharacters.Count == 5, 30);
+        var kills = new List<PB_BattleKillOthers_Response>();
+        var listener = new Messenger.Listener();
+        listener.AddListener<PB_BattleKillOthers_Response>("EVENT_ROLE_KILLED", k => kills.Add(k));
+
+        // three run down across my row, then I run along it over their routes
+        for (int i = 0; i < 3; i++)
+            r[i].Tap(Character.Direction.Down);
+        Boot.Until(() => r.Take(3).All(x => x.Me.ch.chesspos.z < 8));
+        Player.Execute("key D");
+        Boot.Until(() => kills.Count == 3);
+        long diedAt = GameBattle.now;
+        Assert.All(kills, k => Assert.Equal(Main.MyUserId, k.killerid));
+        Assert.Equal(r.Take(3).Select(x => x.Id), kills.Select(k => k.bekilledid));
+        Assert.Equal(new long[] { 1, 2, 3 }, kills.Select(k => k.killoncenum));
+        Assert.Equal(1, Me.triplekillCount);
+        Assert.Equal(1200f, Me.ScoreKill);
+        Assert.Equal("3", Hall.Text("Top/kill_num/num"));
+        Boot.Until(() => GameObject.Find("bg_font/font") != null && GameObject.Find("bg_font/font").GetComponent<UnityEngine.UI.Image>().sprite.name == "3_kill", 6);
+        Boot.Until(() => r[2].Me.curState != Character.CharacterState.DEAD);
+        Assert.InRange(GameBattle.now - diedAt, 2900, 3100);
+        Assert.All(r.Take(3), x => Assert.Equal(25, x.Me.ch.SeizedCubes().Count));
+
+        // the fourth runs down across my route behind me
+        Boot.Until(() => Me.ch.chesspos.x > 67);
+        r[3].Tap(Character.Direction.Down);
+        Boot.Until(() => kills.Count == 4);
+        listener.RemoveAllListener();
+        Assert.Equal(r[3].Id, kills[3].killerid);
+        Assert.Equal(Main.MyUserId, kills[3].bekilledid);
+        Assert.Equal(Character.CharacterState.DEAD, Me.curState);
+        Assert.Equal("您被" + r[3].Me.username + "击杀！", Hall.Text("relive_tips/killinfo"));
+        Assert.Null(GameObject.Find("uitouchcontrol/direction"));
+        Boot.Until(() => Me.curState == Character.CharacterState.IDLE, 4);
+        Assert.Equal(25, Me.ch.SeizedCubes().Count);
+        Assert.NotNull(GameObject.Find("uitouchcontrol/direction"));
+    }
+
+    static List<BattleCube> Gems(long id)
+    {
+        return CubesManager.Instance().CubesArray.Where(c => c.m_dropItem is DropItemXpGem && c.m_dropItem.itemID == id).ToList();
+    }
+
+    // the level on the name plate over a character
+    static string PlateLevel(ExternalCharacter ch)
+    {
+        var plate = Boot.Find("offset/rolenames").GetComponentsInChildren<UnityEngine.UI.Text>().First(t => t.name == "name" && t.text == ch.username).transform.parent;
+        return plate.Find("expbg/explevel").GetComponent<UnityEngine.UI.Text>().text;
+    }
+
+    // my taps, one a beat, toward where `to` says, until done
+    static void Steer(Func<Character.Direction> to, Func<bool> done)
+    {
+        float beat = 0;
+        Boot.Until(() =>
+        {
+            var dir = to();
+            if (!done() && (dir != Me.turnDirLocal || Time.time >= beat))
+            {
+                Player.Execute("key " + "WDSA"[(int)dir]);
+                beat = Time.time + MusicStepManager.Instance().MusicStepTime;
+            }
+            return done();
+        }, 40);
+    }
+
+    static Character.Direction Toward(Vector3Int from, Vector3Int to)
+    {
+        if (Math.Abs(to.x - from.x) > 1)
+            return to.x > from.x ? Character.Direction.Right : Character.Direction.Left;
+        return to.z > from.z ? Character.Direction.Up : Character.Direction.Down;
+    }
+
+    // a rival runs over the nearest cube of my route: along its row, then along the column
+    static void RunOverMyRoute(Rival r)
+    {
+        Vector3Int p = r.Me.ch.chesspos;
+        Vector3Int t = CubesManager.Instance().CubesArray.Where(c => c.currCubeState == BattleCube.CubeState.Cube_Seizing && c.m_seizingCh == Me.ch)
+            .Select(c => c.pos).OrderBy(c => Math.Abs(c.x - p.x) + Math.Abs(c.z - p.z)).First();
+        if (t.x != p.x)
+        {
+            r.Tap(t.x > p.x ? Character.Direction.Right : Character.Direction.Left);
+            Boot.Until(() => r.Me.ch.chesspos.x == t.x || Me.curState == Character.CharacterState.DEAD);
+        }
+        if (Me.curState != Character.CharacterState.DEAD)
+            r.Tap(t.z > p.z ? Character.Direction.Up : Character.Direction.Down);
+        Boot.Until(() => Me.curState == Character.CharacterState.DEAD);
+    }
+
+    [Fact]
+    public void GemsLieOnTheMapAndComeEveryTenSecondsPickingThemRaisesTheLevelDyingDropsThem()
+    {
+        BattleServer.GameTimeMs = 181000;
+        CharacterManager.p_Singleton = null;
+        Hall.Enter("online" + ++accounts);
+        var r = Enumerable.Range(0, 3).Select(i => NewRival()).ToList();     // four players: no robots
+        var room = OpenRoom(BattleType.Single, new[] { Main.MyUserId }.Concat(r.Select(x => x.Id)).ToArray());
+        Place(room, Main.MyUserId, 10, 10);
+        Place(room, r[0].Id, 30, 20);
+        Place(room, r[1].Id, 120, 120);
+        Place(room, r[2].Id, 120, 100);
+        Player.Execute("click Center/btn_single");
+        foreach (var x in r)
+            x.Join(room.Token);
+        Boot.Until(() => GameBattle.Instance != null && GameBattle.Instance.isGaming && CharacterManager.singleton().ExCharacters.Count == 4, 30);
+        Assert.Equal(new[] { 68, 9, 3 }, new[] { Gems(10000100).Count, Gems(10000300).Count, Gems(10000500).Count });
+        Boot.Until(() => GameBattle.Instance.m_gamelefttime == 180);
+        Assert.Equal(new[] { 77, 10, 3 }, new[] { Gems(10000100).Count, Gems(10000300).Count, Gems(10000500).Count });
+
+        // walking by gems picks them up
+        Steer(() => Toward(Me.ch.chesspos, Gems(10000100).Concat(Gems(10000300)).Concat(Gems(10000500)).Select(c => c.pos)
+            .OrderBy(c => Math.Abs(c.x - Me.ch.chesspos.x) + Math.Abs(c.z - Me.ch.chesspos.z)).First()), () => Me.XpValue >= 300);
+        int lv = Me.XpLevel;
+        Assert.Equal(Config.XpGemLevel.Configs.Values.Last(x => x.exp <= Me.XpValue).lv, lv);
+        Assert.Equal(1 + Config.XpGemLevel.Configs[lv].speed / 10000f, Me.speedRatio);
+        Assert.NotNull(GameObject.Find("expLevel/UI_effect_levelup"));
+        Boot.Until(() => PlateLevel(Me) == lv.ToString(), 1);
+
+        // to the nearest wall, where the rival runs over my route
+        Vector3Int at = Me.ch.chesspos;
+        var wall = new[] { Character.Direction.Left, Character.Direction.Down, Character.Direction.Right, Character.Direction.Up }[
+            new[] { at.x, at.z, 127 - at.x, 127 - at.z }.Select((d, i) => (d, i)).Min().i];
+        Steer(() => wall, () => Me.ch.chesspos.x % 127 == 0 || Me.ch.chesspos.z % 127 == 0);
+        float xp = Me.XpValue;
+        int dropped = Gems(10000100).Count;
+        RunOverMyRoute(r[0]);
+        Assert.Equal(xp - Config.XpGemLevel.Configs[lv].deathexp, Me.XpValue);
+        Assert.Equal(dropped + Config.XpGemLevel.Configs[lv].death / 100, Gems(10000100).Count);
+        Assert.Contains(Gems(10000100), c => Math.Abs(c.pos.x - Me.ch.lastRunCube.pos.x) + Math.Abs(c.pos.z - Me.ch.lastRunCube.pos.z) <= 2);
     }
 
     [Fact]

@@ -122,12 +122,12 @@ namespace Servers
             }
         }
 
-        /// <summary>An individual match (20001): the open room that has not started yet, else a new one.</summary>
+        /// <summary>An individual match (20001): the open room that has not started yet (the role's own first), else a new one.</summary>
         public PB_BattleRoomInfo JoinSingle(RoleData role)
         {
             lock (Lock)
             {
-                var open = Rooms.Values.FirstOrDefault(r => r.BattleType == (int)Battle.BattleType.Single && !r.Started && !r.Ended);
+                var open = Rooms.Values.Where(r => r.BattleType == (int)Battle.BattleType.Single && !r.Started && !r.Ended).OrderByDescending(r => r.Has(role.Id)).FirstOrDefault();
                 if (open == null)
                     return CreateRoom((int)Battle.BattleType.Single, new List<List<RoleData>> { new List<RoleData> { role } });
                 if (!open.Has(role.Id))
