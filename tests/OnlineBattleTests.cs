@@ -350,6 +350,8 @@ public class OnlineBattleTests : IDisposable
     {
         BattleServer.GameTimeMs = 3000;
         Enter();
+        var role = StandIns.Game.Roles[Main.MyUserId];
+        long gold = role.Count(GameServer.GoldId);
         Boot.Until(() => GameBattle.Instance.isGaming);
         Player.Execute("key W");
         Boot.Until(() => GameBattle.Instance.gameResult != null, 30);
@@ -360,6 +362,9 @@ public class OnlineBattleTests : IDisposable
         Assert.Equal((long)BattleType.Single, result.battletype);
         Assert.Equal(3, result.battletime);
         Assert.Equal(4, result.ranks.Count);
+        Assert.Equal(4, StandIns.Battle.RoomOf(Main.MyUserId).Result.players.Count);
         Assert.Equal(Main.MyUserId, result.player.roleid);
+        Assert.Equal(gold + result.player.allgold, role.Count(GameServer.GoldId));
+        Assert.Equal(result.player.newlv, role.Lv);
     }
 }

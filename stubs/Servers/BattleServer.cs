@@ -39,7 +39,7 @@ namespace Servers
         public const int Port = 39100;
         public const int FrameMs = 50;
         // Test settings: the length of a game and of the countdown before it.
-        public static long GameTimeMs = 180000;
+        public static long GameTimeMs = 300000;
         public static long CountdownMs = 3000;
         // Players of a room: an individual match is filled up to 4, a team battle has 3 teams of the matched team's size.
         public const int SingleSize = 4;
