@@ -14,11 +14,14 @@ public class OnlineBattleTests : IDisposable
 {
     static int accounts;
     readonly long gameTime = BattleServer.GameTimeMs;
+    double matchSeconds = -1;
     readonly List<Rival> rivals = new List<Rival>();
 
     public void Dispose()
     {
         BattleServer.GameTimeMs = gameTime;
+        if (matchSeconds >= 0)
+            StandIns.Game.MatchSeconds = matchSeconds;
         foreach (var r in rivals)
             r.Dispose();
         Player.Paced = true;
@@ -37,6 +40,15 @@ public class OnlineBattleTests : IDisposable
         {
             Game.Send(PBMessageID.MSG_MATCHJOIN_REQUEST, new PB_MatchJoin_Request { jointype = 1 });
             return Game.WaitFor(PBMessageID.MSG_MATCHJOIN_RESPONSE).DecodePB<PB_MatchJoin_Response>().roominfo;
+        }
+
+        // a team of its own, matching (the room comes with 20002)
+        public void MatchTeam()
+        {
+            Game.Send(PBMessageID.MSG_CREATETEAM_REQUEST, new PB_Request { userdata = (int)BattleType.Group });
+            Game.WaitFor(PBMessageID.MSG_CREATETEAM_RESPONSE);
+            Game.Send(PBMessageID.MSG_BEGINMATCH_REQUEST, null);
+            Assert.Equal(0u, Game.WaitFor(PBMessageID.MSG_BEGINMATCH_RESPONSE).errcode);
         }
 
         public PB_GameInfo_Response Join(string token)
@@ -345,6 +357,92 @@ public class OnlineBattleTests : IDisposable
         Assert.Contains(Gems(10000100), c => Math.Abs(c.pos.x - Me.ch.lastRunCube.pos.x) + Math.Abs(c.pos.z - Me.ch.lastRunCube.pos.z) <= 2);
     }
 
+    // from the hall's team window into a team battle, my team of one matched with the rivals' teams of one (mine is group 1)
+    List<Rival> TeamBattle(int rivalTeams, string skill = null)
+    {
+        CharacterManager.p_Singleton = null;
+        Hall.Enter("online" + ++accounts);
+        var r = Enumerable.Range(0, rivalTeams).Select(i => NewRival()).ToList();
+        matchSeconds = StandIns.Game.MatchSeconds;
+        StandIns.Game.MatchSeconds = 1;
+        Player.Execute("click Center/btn_group");
+        Boot.Until(() => GameObject.Find("member1/name/Text") != null && Hall.Text("member1/name/Text") != "");
+        if (skill != null)
+        {
+            Player.Execute("click member1/skill/skill");
+            Boot.Until(() => GameObject.Find("Skill/bg/list/" + skill) != null);
+            Player.Execute("click Skill/bg/list/" + skill);
+            Boot.Until(() => GameObject.Find("Skill") == null);
+        }
+        Player.Execute("click right/match_auto");
+        Boot.Until(() => GameObject.Find("MessageBox/message") != null);
+        foreach (var x in r)
+            x.MatchTeam();
+        foreach (var x in r)
+            x.Join(x.Game.WaitFor(PBMessageID.MSG_MATCHJOIN_RESPONSE).DecodePB<PB_MatchJoin_Response>().roominfo.token);
+        Boot.Until(() => GameBattle.Instance != null && GameBattle.Instance.isGaming, 30);
+        Assert.Equal(BattleType.Group, GameBattle.battleType);
+        return r;
+    }
+
+    [Fact]
+    public void AMatchedTeamBattleHasTeamsInTheirColoursAndAWipedOutTeamLeavesItOrEndsIt()
+    {
+        var r = TeamBattle(2);
+        var b = r[0].Me;
+        var c = r[1].Me;
+        Assert.Equal(new long[] { 1, 2, 3 }, new[] { Me.groupid, b.groupid, c.groupid });
+        Assert.Equal(new[] { BattleCube.ColorType.Color3, BattleCube.ColorType.Color6, BattleCube.ColorType.Color8 }, new[] { Me.cubeColor, b.cubeColor, c.cubeColor });
+        Assert.Equal(new Vector3Int(30, 0, 30), Me.ch.chesspos);
+        Assert.Equal(new Vector3Int(97, 0, 30), b.ch.chesspos);
+
+        // the third team's only player runs down, the second's runs left over its route (and through my home)
+        r[1].Tap(Character.Direction.Down);
+        Boot.Until(() => c.ch.chesspos.z < 28);
+        r[0].Tap(Character.Direction.Left);
+        Boot.Until(() => c.KickOutInGroupBattle);
+        Assert.Equal(Character.CharacterState.DEAD, c.curState);
+        Assert.True(GameBattle.Instance.isGaming);
+        Assert.Equal(2, CharacterManager.singleton().GetReliveGroupInBattle());
+        Assert.Null(GameObject.Find("MessageBox"));
+
+        // I step on the second team's route: two teams were left, mine wins
+        Boot.Until(() => b.ch.chesspos.x < 30);
+        Player.Execute("key D");
+        Boot.Until(() => !GameBattle.Instance.isGaming);
+        Assert.Equal(Character.CharacterState.DEAD, b.curState);
+        Boot.Until(() => GameObject.Find("individualResult") != null);
+        Boot.Until(() => GameBattle.Instance.gameResult != null);
+        var result = GameBattle.Instance.gameResult;
+        Assert.Equal(1, StandIns.Battle.RoomOf(Main.MyUserId).Result.wingroup);
+        Assert.Equal(1, result.player.rank);
+        Assert.Equal(new long[] { 1, 2, 3 }, result.ranks.Select(x => x.groupid).OrderBy(g => g));
+        Assert.Equal(1, result.ranks.Single(x => x.roleid == Main.MyUserId).rank);
+    }
+
+    [Fact]
+    public void TheSkillButtonSendsTheSkillItsEchoRunsItAndItCoolsDown()
+    {
+        TeamBattle(0, "skill2");
+        Assert.Equal(2, CharacterManager.singleton().ExCharacters.Count(c => c.isRobot));
+        Assert.Equal(2, Me.playerSkill.skillid);
+        Assert.Equal("icon_skill2", GameObject.Find("uitouchcontrol/skillbtn").GetComponent<UnityEngine.UI.Image>().sprite.name);
+        Player.Execute("key W");
+        Boot.Until(() => Me.curState == Character.CharacterState.RUN);
+        int last = Me.ch.pos.z;
+        Func<bool> jumped = () => { bool j = Me.ch.pos.z - last >= 800; last = Me.ch.pos.z; return j; };
+        Player.Execute("click uitouchcontrol/skillbtn");
+        Assert.Equal("15", Hall.Text("skillbtn/cooling/cooltime"));
+        Boot.Until(jumped, 2);
+        Assert.False(Me.playerSkill.skillIsReady);
+        Boot.Until(() => Hall.Text("skillbtn/cooling/cooltime") == "14", 2);
+        long used = Me.playerSkill.lastexeTime;
+        last = Me.ch.pos.z;
+        Player.Execute("click uitouchcontrol/skillbtn");
+        Assert.False(Player.RunUntil(jumped, 1));
+        Assert.Equal(used, Me.playerSkill.lastexeTime);
+    }
+
     [Fact]
     public void TheEndOfTheGameTimeReportsTheResultAndOpensTheResultScreen()
     {
@@ -354,9 +452,8 @@ public class OnlineBattleTests : IDisposable
         long gold = role.Count(GameServer.GoldId);
         Boot.Until(() => GameBattle.Instance.isGaming);
         Player.Execute("key W");
-        Boot.Until(() => GameBattle.Instance.gameResult != null, 30);
+        Boot.Until(() => GameBattle.Instance.gameResult != null && GameObject.Find("individualResult") != null, 30);
         Assert.False(GameBattle.Instance.isGaming);
-        Assert.NotNull(GameObject.Find("individualResult"));
         Assert.Null(GameObject.Find("uibattle"));
         var result = GameBattle.Instance.gameResult;
         Assert.Equal((long)BattleType.Single, result.battletype);
