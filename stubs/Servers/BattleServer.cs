@@ -39,7 +39,7 @@ namespace Servers
         public const int Port = 39100;
         public const int FrameMs = 50;
         // Test settings: the length of a game and of the countdown before it.
-        public static long GameTimeMs = 180000;
+        public static long GameTimeMs = 300000;
         public static long CountdownMs = 3000;
         // Players of a room: an individual match is filled up to 4, a team battle has 3 teams of the matched team's size.
         public const int SingleSize = 4;
@@ -122,17 +122,18 @@ namespace Servers
             }
         }
 
-        /// <summary>An individual match (20001): the open room that has not started yet, else a new one.</summary>
+        /// <summary>An individual match (20001): the open room that has not started yet (the role's own first), else a new one.</summary>
         public PB_BattleRoomInfo JoinSingle(RoleData role)
         {
             lock (Lock)
             {
-                var open = Rooms.Values.FirstOrDefault(r => r.BattleType == (int)Battle.BattleType.Single && !r.Started && !r.Ended);
+                var open = Rooms.Values.Where(r => r.BattleType == (int)Battle.BattleType.Single && !r.Started && !r.Ended).OrderByDescending(r => r.Has(role.Id)).FirstOrDefault();
                 if (open == null)
                     return CreateRoom((int)Battle.BattleType.Single, new List<List<RoleData>> { new List<RoleData> { role } });
                 if (!open.Has(role.Id))
                 {
                     var f = Fighter(role.Id, role.Name, role.Lv, role.UseSkin, role.UseIcon, 2 + open.Roles.Count % 9, 0, 0, false);
+                    f.joinframe = open.Frame + 1;   // every client creates the newcomer at the same frame (lockstep)
                     open.Roles.Add(f);
                     SendAll(open, PBMessageID.MSG_BATTLE_RELIVE_NOTIFY, new PB_RoleRelive_Response { roleinfo = f });
                 }
