@@ -264,9 +264,9 @@ public class OnlineBattleTests : IDisposable
         Assert.NotNull(GameObject.Find("uitouchcontrol/direction"));
     }
 
-    static List<BattleCube> Gems(long id)
+    static List<BattleCube> Gems(long id = 0)
     {
-        return CubesManager.Instance().CubesArray.Where(c => c.m_dropItem is DropItemXpGem && c.m_dropItem.itemID == id).ToList();
+        return CubesManager.Instance().CubesArray.Where(c => c.m_dropItem is DropItemXpGem && (id == 0 || c.m_dropItem.itemID == id)).ToList();
     }
 
     // the level on the name plate over a character
@@ -292,9 +292,10 @@ public class OnlineBattleTests : IDisposable
         }, 40);
     }
 
-    static Character.Direction Toward(Vector3Int from, Vector3Int to)
+    // along x first while more than `slack` cells off, then along z
+    static Character.Direction Toward(Vector3Int from, Vector3Int to, int slack = 0)
     {
-        if (Math.Abs(to.x - from.x) > 1)
+        if (Math.Abs(to.x - from.x) > slack)
             return to.x > from.x ? Character.Direction.Right : Character.Direction.Left;
         return to.z > from.z ? Character.Direction.Up : Character.Direction.Down;
     }
@@ -324,7 +325,7 @@ public class OnlineBattleTests : IDisposable
         var r = Enumerable.Range(0, 3).Select(i => NewRival()).ToList();     // four players: no robots
         var room = OpenRoom(BattleType.Single, new[] { Main.MyUserId }.Concat(r.Select(x => x.Id)).ToArray());
         Place(room, Main.MyUserId, 10, 10);
-        Place(room, r[0].Id, 30, 20);
+        Place(room, r[0].Id, 40, 5);
         Place(room, r[1].Id, 120, 120);
         Place(room, r[2].Id, 120, 100);
         Player.Execute("click Center/btn_single");
@@ -335,9 +336,27 @@ public class OnlineBattleTests : IDisposable
         Boot.Until(() => GameBattle.Instance.m_gamelefttime == 180);
         Assert.Equal(new[] { 77, 10, 3 }, new[] { Gems(10000100).Count, Gems(10000300).Count, Gems(10000500).Count });
 
+        // a loop from home around a gem takes it when the loop closes (it never came within two cells)
+        Boot.Until(() => GameBattle.currentFrame >= room.Frame - 2);
+        Vector3Int home = Me.ch.chesspos;
+        var gem = Gems().Where(c => c.pos.x >= home.x + 4 && c.pos.z >= home.z + 4).OrderBy(c => c.pos.x + c.pos.z).First();
+        var legs = new[] { Character.Direction.Up, Character.Direction.Right, Character.Direction.Down, Character.Direction.Left };
+        int[] ends = { gem.pos.z + 4, gem.pos.x + 4, home.z, home.x };
+        int leg = 0;
+        Func<Vector3Int, bool> reached = p => new[] { p.z >= ends[0], p.x >= ends[1], p.z <= ends[2], p.x <= ends[3] }[leg];
+        Steer(() =>
+        {
+            while (leg < 3 && reached(Me.chessPosLocal))
+                leg++;
+            return legs[leg];
+        }, () => gem.m_dropItem == null);
+        Assert.Equal(3, leg);
+        Assert.Equal(BattleCube.CubeState.Cube_Seized, gem.currCubeState);
+        Assert.Same(Me.ch, gem.m_seizedCh);
+
         // walking by gems picks them up
-        Steer(() => Toward(Me.ch.chesspos, Gems(10000100).Concat(Gems(10000300)).Concat(Gems(10000500)).Select(c => c.pos)
-            .OrderBy(c => Math.Abs(c.x - Me.ch.chesspos.x) + Math.Abs(c.z - Me.ch.chesspos.z)).First()), () => Me.XpValue >= 300);
+        Steer(() => Toward(Me.chessPosLocal, Gems().Select(c => c.pos).OrderBy(c => Math.Abs(c.x - Me.chessPosLocal.x) + Math.Abs(c.z - Me.chessPosLocal.z)).First(), 1),
+            () => Me.XpValue >= 300);
         int lv = Me.XpLevel;
         Assert.Equal(Config.XpGemLevel.Configs.Values.Last(x => x.exp <= Me.XpValue).lv, lv);
         Assert.Equal(1 + Config.XpGemLevel.Configs[lv].speed / 10000f, Me.speedRatio);
@@ -350,11 +369,13 @@ public class OnlineBattleTests : IDisposable
             new[] { at.x, at.z, 127 - at.x, 127 - at.z }.Select((d, i) => (d, i)).Min().i];
         Steer(() => wall, () => Me.ch.chesspos.x % 127 == 0 || Me.ch.chesspos.z % 127 == 0);
         float xp = Me.XpValue;
-        int dropped = Gems(10000100).Count;
+        lv = Me.XpLevel;
+        var before = Gems(10000100);
         RunOverMyRoute(r[0]);
         Assert.Equal(xp - Config.XpGemLevel.Configs[lv].deathexp, Me.XpValue);
-        Assert.Equal(dropped + Config.XpGemLevel.Configs[lv].death / 100, Gems(10000100).Count);
-        Assert.Contains(Gems(10000100), c => Math.Abs(c.pos.x - Me.ch.lastRunCube.pos.x) + Math.Abs(c.pos.z - Me.ch.lastRunCube.pos.z) <= 2);
+        var dropped = Gems(10000100).Except(before).ToList();
+        Assert.Equal(Config.XpGemLevel.Configs[lv].death / 100, dropped.Count);
+        Assert.All(dropped, c => Assert.True(Math.Abs(c.pos.x - Me.ch.lastRunCube.pos.x) + Math.Abs(c.pos.z - Me.ch.lastRunCube.pos.z) <= 2));
     }
 
     // from the hall's team window into a team battle, my team of one matched with the rivals' teams of one (mine is group 1)
