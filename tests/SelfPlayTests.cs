@@ -333,7 +333,7 @@ public class SelfPlayTests : System.IDisposable
         Player.Execute("click msg_ui/bg/btn/start_game");
         Player.Paced = true;
         Boot.Until(() => Servers.StandIns.Game.GuideReported.Contains(Main.MyUserId));
-        Boot.Until(() => Hall.Current != null && GameBattle.Instance == null);
+        Boot.Until(() => GameObject.Find("individualResult") != null);
     }
 
     [Fact]

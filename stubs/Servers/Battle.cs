@@ -65,6 +65,7 @@ namespace Servers
             foreach (var x in players)
             {
                 long rank = ranked[x.roleid];
+                x.gold_click = Rhythms.Where(r => r.id == ClickGrade(x)).Select(r => r.gold).FirstOrDefault();
                 long lv = LevelOf(x.roleid, room);
                 long newlv = NewLevel(lv, rank, players.Count, type, ranked.Values.Max());
                 long gold = Gold(x, lv, rank, ranked.Values.Max(), type);
@@ -81,7 +82,7 @@ namespace Servers
                 {
                     mine.rank = rank;
                     mine.newlv = newlv;
-                    mine.gold_score = gold - KillGold(x) - x.gold_pick;
+                    mine.gold_score = gold - KillGold(x) - x.gold_pick - x.gold_click;
                     mine.allgold = gold;
                     mine.clickgrade = ClickGrade(x);
                     me.Lv = newlv;
@@ -159,7 +160,7 @@ namespace Servers
         /// <summary>The bests of the battle's kind and of all kinds (day, week, history).</summary>
         static void RecordBests(RoleData r, PB_GameEnd_PlayerInfo x, Battle.BattleType type)
         {
-            long[] got = { x.allscore, x.score_cube, x.score_kill, x.maxhitnum, x.height4_num + x.height3_num + x.height2_num };
+            long[] got = { x.allscore, x.score_cube, x.score_kill, x.score_click, x.maxhitnum };
             int kind = type == Battle.BattleType.Group ? 6 : 3;
             foreach (int i in new[] { 0, 1, 2, kind, kind + 1, kind + 2 })
                 for (int k = 0; k < 5; k++)
