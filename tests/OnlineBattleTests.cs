@@ -337,6 +337,9 @@ public class OnlineBattleTests : IDisposable
         Assert.Equal(new[] { 77, 10, 3 }, new[] { Gems(10000100).Count, Gems(10000300).Count, Gems(10000500).Count });
 
         // a loop from home around a gem takes it when the loop closes (it never came within two cells)
+        int levelups = 0;
+        var listener = new Messenger.Listener();
+        listener.AddListener("EVENT_EXPGEM_LEVELUP", () => levelups++);
         Boot.Until(() => GameBattle.currentFrame >= room.Frame - 2);
         Vector3Int home = Me.ch.chesspos;
         var gem = Gems().Where(c => c.pos.x >= home.x + 4 && c.pos.z >= home.z + 4).OrderBy(c => c.pos.x + c.pos.z).First();
@@ -360,7 +363,8 @@ public class OnlineBattleTests : IDisposable
         int lv = Me.XpLevel;
         Assert.Equal(Config.XpGemLevel.Configs.Values.Last(x => x.exp <= Me.XpValue).lv, lv);
         Assert.Equal(1 + Config.XpGemLevel.Configs[lv].speed / 10000f, Me.speedRatio);
-        Assert.NotNull(GameObject.Find("expLevel/UI_effect_levelup"));
+        Assert.InRange(levelups, 1, lv - 1);
+        listener.RemoveAllListener();
         Boot.Until(() => PlateLevel(Me) == lv.ToString(), 1);
 
         // to the nearest wall, where the rival runs over my route
