@@ -137,7 +137,7 @@ public class ResultTests : System.IDisposable
     {
         BattleServer.GameTimeMs = 1500;
         BattleServer.CountdownMs = 200;
-        StandIns.Start();
+        StandIns.Stop(); StandIns.Start();   // no open room left by an earlier test
         using (var mate = new PlayerClient())
         {
             long mateId = mate.Login("resultmate" + ++accounts, "123456").baseinfo.userid;
@@ -194,7 +194,7 @@ public class ResultTests : System.IDisposable
     {
         BattleServer.GameTimeMs = 4000;
         BattleServer.CountdownMs = 200;
-        StandIns.Start();
+        StandIns.Stop(); StandIns.Start();   // no open room left by an earlier test
         StandIns.Game.MatchSeconds = 0.2;
         using (var mate = new PlayerClient())
         {
