@@ -15,9 +15,15 @@ public static class Boot
         Directory.CreateDirectory(persistent);
         // The previous test's game is torn down first; its broadcast table goes with it, as with its process.
         Player.Setup(Path.Combine(GameLauncher.Program.RepoRoot(), "001_Scripts", "src", "Assets"), persistent);
-        ((System.Collections.IDictionary)typeof(Messenger).GetField("eventTable", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null)).Clear();
+        ForgetListeners();
         GameLauncher.Program.Boot(persistent);
         return persistent;
+    }
+
+    // the game's Messenger is static: a fresh process has no listeners, and windows torn down with a game keep theirs
+    public static void ForgetListeners()
+    {
+        ((System.Collections.IDictionary)typeof(Messenger).GetField("eventTable", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null)).Clear();
     }
 
     public static void Until(Func<bool> condition, float seconds = 20)

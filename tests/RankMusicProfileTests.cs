@@ -94,6 +94,9 @@ public class RankMusicProfileTests
 
         Click("ToggleGroup/rock_music");               // MENU_TOGGLE_SCIENT: type 3
         Assert.Equal(new[] { "15" }, new[] { "11", "12", "13", "14", "15" }.Where(r => Active("music_list/" + r)));
+        Click("ToggleGroup/electronic_music");         // type 2, and its own mark
+        Assert.Equal(new[] { "12", "13" }, new[] { "11", "12", "13", "14", "15" }.Where(r => Active("music_list/" + r)));
+        Assert.True(Active("ToggleGroup/electronic_music/yes") && !Active("ToggleGroup/classic_music/yes"));
         Click("ToggleGroup/all_music");
         Click("Left/stat/gou");                        // not owned only, remembered
         Assert.False(Active("music_list/11"));

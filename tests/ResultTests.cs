@@ -12,12 +12,13 @@ using Xunit;
 public class ResultTests : System.IDisposable
 {
     static int accounts;
+    readonly long gameTimeMs = BattleServer.GameTimeMs, countdownMs = BattleServer.CountdownMs;
 
     public void Dispose()
     {
         Player.Paced = true;
-        BattleServer.GameTimeMs = 180000;
-        BattleServer.CountdownMs = 3000;
+        BattleServer.GameTimeMs = gameTimeMs;
+        BattleServer.CountdownMs = countdownMs;
     }
 
     static bool On(string path) { return GameObject.Find(path) != null; }

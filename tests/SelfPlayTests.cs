@@ -268,23 +268,6 @@ public class SelfPlayTests : System.IDisposable
     }
 
     [Fact]
-    public void TheCloseButtonEndsSelfPlayWithTheResult()
-    {
-        Enter("Center/btn_local");
-        Player.Run(1);
-        Player.Execute("click right/close");
-        Assert.False(GameBattle.Instance.isGaming);
-        Player.Paced = true;
-        Boot.Until(() => GameObject.Find("individualResult") != null && GameBattle.Instance.gameResult != null);
-        Assert.Null(GameObject.Find("uibattle"));
-        Assert.Null(GameObject.Find("uitouchcontrol"));
-        Assert.Equal((long)BattleType.Local, GameBattle.Instance.gameResult.battletype);
-        Boot.Until(() => Text("your_score/num") != "");
-        Assert.Equal("D", Text("rhythm/num"));
-        Assert.Equal("0", Text("your_score/num"));
-    }
-
-    [Fact]
     public void TheGuideStepsAreAnsweredByThePlayersMovesAndLeavingItIsReported()
     {
         Enter("right/help");

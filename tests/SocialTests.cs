@@ -21,15 +21,11 @@ static class Social
     public static void Open(string account = "seed_lanxin", Action<GameServer> setup = null)
     {
         StandIns.Reset();
-        Fresh();
         if (setup != null)
             lock (Server.Lock) setup(Server);
         Hall.Enter(account);
         OpenChat();
     }
-
-    // the game's Messenger is static: windows torn down with a game (after Main, whose OnDestroy nulls gameClient) keep their listeners
-    public static void Fresh() => ((System.Collections.IDictionary)typeof(Messenger).GetField("eventTable", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null)).Clear();
 
     public static void OpenChat()
     {
@@ -88,7 +84,7 @@ static class Social
 
 public class SocialTests : IDisposable
 {
-    public void Dispose() => Social.Fresh();   // no listener of this test's windows outlives it
+    public void Dispose() => Boot.ForgetListeners();   // no listener of this test's windows outlives it
 
     [Fact]
     public void ContactListTabsShowRecentContactsAllFriendsAndLockedGroupChat()
@@ -161,7 +157,7 @@ public class SocialTests : IDisposable
         Social.Do("click message_submit");
         Boot.Until(() => GameObject.Find("temp_message_out(Clone)") != null);
 
-        Social.Fresh();
+        Boot.ForgetListeners();
         GameLauncher.Program.Boot(folder);
         Boot.Until(() => GameObject.Find("login_record/frame") != null);
         Hall.LogIn("seed_lanxin", "123456");
@@ -370,7 +366,7 @@ public class SocialTests : IDisposable
         Social.Shows("举报成功");
         var report = Social.Server.Reports.Single();
         Assert.Equal(100001, report.Key);
-        Assert.Equal((100003L, 2L | 8L, "挂机", true), (report.Value.userid, report.Value.type, report.Value.reason, report.Value.addblacklist));
+        Assert.Equal((100003L, 1L | 4L, "挂机", true), (report.Value.userid, report.Value.type, report.Value.reason, report.Value.addblacklist));
         Assert.True(Social.Me.isinblacklist(100003));
         Assert.Contains(100003, Social.Role(100001).Black);
     }

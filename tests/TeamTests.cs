@@ -13,15 +13,8 @@ static class TeamPlay
 {
     public static WinTeam Window => WindowManager.Container.GetComponentInChildren<WinTeam>();
 
-    // a fresh process has no listeners: those of the last test's Main (never removed, Main lives as long as the app) would answer this login twice
-    public static void ForgetListeners()
-    {
-        ((System.Collections.IDictionary)typeof(Messenger).GetField("eventTable", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null)).Clear();
-    }
-
     public static void Enter(string account)
     {
-        ForgetListeners();
         StandIns.Reset();
         Hall.Enter(account);
     }
@@ -73,7 +66,7 @@ public class TeamTests : IDisposable
             UnityEngine.Object.Destroy(TeamPlay.Window.gameObject);
         Player.Frame();
         Model.TeamFriendInviteListener.Instance.MatchTeamInviteList.Clear();
-        TeamPlay.ForgetListeners();
+        Boot.ForgetListeners();
     }
 
     [Fact]
@@ -169,6 +162,7 @@ public class TeamTests : IDisposable
             Boot.Until(() => TeamPlay.Member(2) == "星河漫步");
             Player.Execute("click member1/skill/skill");
             Boot.Until(() => GameObject.Find("Skill/bg/list/skill2") != null);
+            Assert.NotNull(GameObject.Find("Skill/bg/list/skill1/choose"));     // skill 0 is skill 1, as the team shows it
             Player.Execute("click Skill/bg/list/skill2");
             Boot.Until(() => GameObject.Find("Skill") == null);
             Boot.Until(() => GameObject.Find("member1/skill/skill").GetComponent<Image>().sprite.name == "icon_skill2");

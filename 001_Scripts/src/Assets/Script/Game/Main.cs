@@ -341,7 +341,6 @@ internal class Main : MonoBehaviour
     {
         Debug.LogError("Main OnDestroy!");
         UnRegisterReturnEvent();
-        listener.RemoveAllListener();
         DetachBattleClientEvent();
         RemoveSdkLoginCallBack();
         gameClient.Close();

@@ -30,7 +30,7 @@ public class WinReport : MonoBehaviour {
         {
             GameObject newReason = Instantiate(tempToggle); //实例化
 
-            newReason.GetComponentInChildren<Text>().text = item;
+            newReason.GetComponentInChildren<Text>(true).text = item;
             newReason.transform.SetParent(tempToggle.transform.parent, false);
             newReason.SetActive(true);
         }

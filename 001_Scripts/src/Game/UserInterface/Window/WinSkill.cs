@@ -16,12 +16,15 @@ public class WinSkill : Window
 
         Transform temp = transform.Find("bg/list/temp");
         temp.gameObject.SetActive(false);
+        long chosen = Model.User.Current.CurrentRole.baseinfo.skillid;
+        if (chosen == 0)
+            chosen = 1; // 同 WinTeam: 0 即技能1
         foreach (Config.SkillInfo info in Config.SkillInfo.SkillInfos.Values)
         {
             int id = info.id;
             Transform item = Clone(temp, false);
             item.name = "skill" + id;
-            item.Find("choose").gameObject.SetActive(id == Model.User.Current.CurrentRole.baseinfo.skillid);
+            item.Find("choose").gameObject.SetActive(id == chosen);
             ChangeSprite("battleui", "icon_skill" + id, item.Find("icon").GetComponent<Image>());
             item.GetComponent<Button>().onClick.AddListener(() =>
             {

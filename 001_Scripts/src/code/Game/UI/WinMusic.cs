@@ -73,14 +73,14 @@ public class WinMusic : Window
         electronic_music_Menu = transform.Find("Left/stat/ToggleGroup/electronic_music").GetComponent<Button>();
         electronic_music_Menu.onClick.AddListener(() =>
         {
-            OnClickMusicMenu((int) MenuToggle.MENU_TOGGLE.MENU_TOGGLE_CLASSIC);
+            OnClickMusicMenu((int) MenuToggle.MENU_TOGGLE.MENU_TOGGLE_ELEC);
         });
 
         rock_music_Menu = transform.Find("Left/stat/ToggleGroup/rock_music").GetComponent<Button>();
         rock_music_Menu.onClick.AddListener(() => { OnClickMusicMenu((int) MenuToggle.MENU_TOGGLE.MENU_TOGGLE_SCIENT); });
 
         classic_music_Menu = transform.Find("Left/stat/ToggleGroup/classic_music").GetComponent<Button>();
-        classic_music_Menu.onClick.AddListener(() => { OnClickMusicMenu((int) MenuToggle.MENU_TOGGLE.MENU_TOGGLE_ELEC); });
+        classic_music_Menu.onClick.AddListener(() => { OnClickMusicMenu((int) MenuToggle.MENU_TOGGLE.MENU_TOGGLE_CLASSIC); });
 
         not_have_music = transform.Find("Left/stat/gou").GetComponent<Toggle>();
         not_have_music.onValueChanged.AddListener((value) => { OnClickNotHaveMusic(value); });
@@ -126,7 +126,7 @@ public class WinMusic : Window
         {
             setMenuButton(true, false, false, false);
         }
-        else if (type == (int) MenuToggle.MENU_TOGGLE.MENU_TOGGLE_CLASSIC)
+        else if (type == (int) MenuToggle.MENU_TOGGLE.MENU_TOGGLE_ELEC)
         {
             setMenuButton(false, true, false, false);
         }
