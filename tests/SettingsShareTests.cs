@@ -69,13 +69,31 @@ public class SettingsShareTests
         Assert.Null(GameObject.Find("setup"));
         Assert.Equal(new[] { -294f, -101f, 334f, -121f }, new[] { Pref("customX"), Pref("customY"), Pref("custom_skillX"), Pref("custom_skillY") });
 
-        OpenFromSet("layout", "setup");
+        Player.Execute("click bg/layout");          // the settings window stays open under the layout
+        Boot.Until(() => GameObject.Find("setup") != null);
         Assert.Equal(-294f, Boot.Find("setup/bg/leftdown").localPosition.x);
         Player.Execute("drag leftdown -1000 0");
         Assert.Equal(-590f, Boot.Find("setup/bg/leftdown").localPosition.x);
         Player.Execute("click setup/restore");
         Player.Execute("click setup/save");
         Assert.Equal(new[] { -394f, -151f, 394f, -151f }, new[] { Pref("customX"), Pref("customY"), Pref("custom_skillX"), Pref("custom_skillY") });
+    }
+
+    [Fact]
+    public void TheCustomLayoutChosenInSettingsReachesABattleAfterANewLogin()
+    {
+        Hall.Enter("layout1");
+        OpenFromSet("layout", "setup");
+        Player.Execute("drag leftdown 100 50");
+        Player.Execute("click setup/save");
+        Player.Execute("click layouts/custom");
+        Player.Execute("click set/bg/close");
+        Assert.Null(GameObject.Find("set/bg"));
+
+        Hall.Enter("layout1");                      // a new persistent data folder: the choice comes from the login reply
+        Player.Execute("click Center/btn_local");
+        Boot.Until(() => Battle.GameBattle.Instance != null && Battle.GameBattle.Instance.isGaming, 30);
+        Assert.Equal(new Vector3(-294, -101, 0), Boot.Find("uitouchcontrol/direction").localPosition);
     }
 
     [Fact]

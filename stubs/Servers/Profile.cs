@@ -1,7 +1,8 @@
 // Stand-in for the game server, profile area: 20110 → 20111 music choice; 20112 → 20113 avatar; 20150 → 20151 rename
 // (27 when the name is taken; free once, then a rename card 16000003, then type_parameter 6 gold); 20040 → 20006 another
 // player's card (data = role id or name); 20531 → 20532 a gift (打赏) with 20202 and 20533 to the receiver; 20031 → 20032
-// a thumb-up with 20033 to its target; activity codes (type_present rows of a codetype) rewarded with 20211 once online.
+// a thumb-up with 20033 to its target; activity codes (type_present rows of a codetype) rewarded with 20211 once online;
+// 20120 → 20121 the settings (layout, music switch) kept on the role for the next login reply.
 using System.Linq;
 using Net;
 using PBMessage;
@@ -21,6 +22,7 @@ namespace Servers
             On(PBMessageID.MSG_GET_OTHERUSERDATA_REQUEST, OnOtherPlayer);
             On(PBMessageID.MSG_AWARDPLAYER_REQUEST, OnAward);
             On(PBMessageID.MSG_SOCIAL_THUMBUP_REQUEST, OnThumbUp);
+            On(PBMessageID.MSG_SAVESETTING_REQUEST, OnSaveSetting);
             LoggedIn += s => RewardCodes(s.Role);
         }
 
@@ -35,6 +37,18 @@ namespace Servers
             s.Role.UseMusic = req.musicid;
             s.Role.UseClock = req.musicclock;
             s.Send(PBMessageID.MSG_SET_USEMUSIC_RESPONSE, new PB_SetMusic_Response { musicid = req.musicid, musicclock = req.musicclock });
+        }
+
+        void OnSaveSetting(Session s, NetPacket p)
+        {
+            var req = p.DecodePB<PB_SettingInfo>();
+            s.Role.BtnX = req.btnx;
+            s.Role.BtnY = req.btny;
+            s.Role.SkillX = req.skillx;
+            s.Role.SkillY = req.skilly;
+            s.Role.MusicSwitch = req.musicswitch;
+            s.Role.BtnType = req.btntype;
+            s.Send(PBMessageID.MSG_SAVESETTING_RESPONSE, null);
         }
 
         void OnSetIcon(Session s, NetPacket p)
