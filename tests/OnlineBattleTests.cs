@@ -101,6 +101,26 @@ public class OnlineBattleTests : IDisposable
 
     static ExternalCharacter Me { get { return CharacterManager.singleton().myRole; } }
 
+    [Fact]
+    public void ALoginWhileTheRolesBattleGoesOnPutsThePlayerBackIntoIt()
+    {
+        var gone = NewRival();
+        string token = gone.Match().token;
+        gone.Join(token);
+        Assert.NotNull(gone.Battle.WaitFor(PBMessageID.MSG_BATTLE_GAMEREALSTART_NOTIFY, 10000));
+        gone.Dispose();                             // its game closed in the middle of the battle
+        long frame = StandIns.Battle.Rooms[token].Frame;
+
+        CharacterManager.p_Singleton = null;
+        Boot.Start();
+        Hall.ToLoginForm();
+        Hall.LogIn("rival" + accounts, "123456");
+        Boot.Until(() => GameBattle.Instance != null && GameBattle.Instance.gameInfo != null, 30);
+        Assert.Equal(gone.Id, Main.MyUserId);
+        Assert.True(GameBattle.Instance.gameInfo.frame > frame);
+        Assert.Null(Hall.Current);
+    }
+
     // from the hall into an online battle: the game info is in
     static void Enter(string button = "Center/btn_single")
     {

@@ -113,13 +113,15 @@ public class ResultTests : System.IDisposable
     }
 
     [Fact]
-    public void TheLevelUpShowsTheOldAndNewGradeWithTheNewStar()
+    public void TheLevelUpReachesTheClientAndShowsTheOldAndNewGradeWithTheNewStar()
     {
         BattleServer.GameTimeMs = 1000;
         BattleServer.CountdownMs = 200;
         Enter("Center/btn_single", false);
         AwaitResult("btn_next");
         Assert.Equal(1, Result.player.rank);
+        Assert.Equal(GameBattle.lv_before + 1, Result.player.newlv);
+        Boot.Until(() => Model.User.Current.CurrentRole.baseinfo.lv == Result.player.newlv);   // 20203, no new login
         Player.Execute("click body/btn_next");
         Boot.Until(() => On("upgradeResult"));
         Assert.Null(GameObject.Find("individualResult"));

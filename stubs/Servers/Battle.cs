@@ -1,6 +1,6 @@
 // Stand-in for the game server, battle area: 20001 individual match → 20002 with a battle server room;
 // 30101 result report → 30100 the result (ranks, level, gold), also for self-play and the guide; the room's first
-// report counts for all its players; the results update the roles (level, gold, battle bests); 30102 a team out
+// report counts for all its players; the results update the roles (level with 20203, gold, battle bests); 30102 a team out
 // is accepted; a report for a room that is gone → 30104; 10016, the player left the game guide, is kept.
 using System;
 using System.Collections.Generic;
@@ -85,6 +85,8 @@ namespace Servers
                     mine.gold_score = gold - KillGold(x) - x.gold_pick - x.gold_click;
                     mine.allgold = gold;
                     mine.clickgrade = ClickGrade(x);
+                    if (me.Lv != newlv)
+                        s.Send(PBMessageID.MSG_LV_CHANGE_NOTIFY, new PB_Response { userdata = newlv });
                     me.Lv = newlv;
                     me.LvHistory = Math.Max(me.LvHistory, newlv);
                     ChangeItem(me, GoldId, gold);

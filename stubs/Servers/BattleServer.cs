@@ -32,6 +32,7 @@ namespace Servers
         public PB_GameEndInfo_Report Result;     // the first report received (30101)
 
         public bool Has(long roleId) { return Roles.Any(r => r.userid == roleId); }
+        public PB_BattleRoomInfo Info() { return new PB_BattleRoomInfo { token = Token, serveraddr = "127.0.0.1:" + BattleServer.Port, battletype = BattleType }; }
     }
 
     public class BattleServer
@@ -118,7 +119,7 @@ namespace Servers
                     }
                 }
                 Rooms[room.Token] = room;
-                return new PB_BattleRoomInfo { token = room.Token, serveraddr = "127.0.0.1:" + Port, battletype = battleType };
+                return room.Info();
             }
         }
 
@@ -137,7 +138,7 @@ namespace Servers
                     open.Roles.Add(f);
                     SendAll(open, PBMessageID.MSG_BATTLE_RELIVE_NOTIFY, new PB_RoleRelive_Response { roleinfo = f });
                 }
-                return new PB_BattleRoomInfo { token = open.Token, serveraddr = "127.0.0.1:" + Port, battletype = open.BattleType };
+                return open.Info();
             }
         }
 

@@ -1,6 +1,7 @@
 // Stand-in for the game server, login area: 10001 account login and 10004 channel login → 10002 with the role's data;
 // accounts are created on first login; a second login on the same account sends 10003 to the first connection;
-// a banned role gets 20214 (and the login reply carries errcode 58, which the client leaves silent).
+// a banned role gets 20214 (and the login reply carries errcode 58, which the client leaves silent); a role whose
+// battle room is still running is sent back into it (battleserver).
 using System;
 using System.Linq;
 using Net;
@@ -94,6 +95,9 @@ namespace Servers
                 accesstoken = r.AccessToken,
                 lastlogofftime = r.LastLogoff,
             };
+            var room = StandIns.Battle.RoomOf(r.Id);
+            if (room != null && room.Started && !room.Ended)
+                resp.battleserver = room.Info();     // back into the battle that goes on without the player
             resp.messagelist.sysmsglist.AddRange(r.SysMessages);
             resp.messagelist.hornmsglist.AddRange(WorldMessages.Skip(Math.Max(0, WorldMessages.Count - 50)));
             r.SysMessages.Clear();
