@@ -195,12 +195,23 @@ public class ResultTests : System.IDisposable
     [Fact]
     public void TheTeamResultShowsTheThreeTeamsTheEliminatedOnesAndEachMembersShare()
     {
-        BattleServer.GameTimeMs = 4000;
+        BattleServer.GameTimeMs = 10000;
         BattleServer.CountdownMs = 200;
         StandIns.Stop(); StandIns.Start();   // no open room left by an earlier test
-        StandIns.Game.MatchSeconds = 0.2;
         using (var mate = new PlayerClient())
+        using (var idle = new PlayerClient())
+        using (var idleMate = new PlayerClient())
         {
+            // a team that waits in the match queue for the player's and never plays: the eliminated one (robots score in a battle this long)
+            idle.Login("resultidle" + ++accounts, "123456");
+            idleMate.Login("resultidle" + ++accounts, "123456");
+            idle.Send(PBMessageID.MSG_CREATETEAM_REQUEST, new PB_Request { userdata = (int)BattleType.Group });
+            idleMate.Send(PBMessageID.MSG_JOINTEAM_REQUEST, new PB_Request { userdata = idle.WaitFor(PBMessageID.MSG_CREATETEAM_RESPONSE).DecodePB<PB_MatchTeamInfo>().teamid });
+            Assert.Equal(0u, idleMate.WaitFor(PBMessageID.MSG_JOINTEAM_RESPONSE).errcode);
+            StandIns.Game.MatchSeconds = 60;
+            idle.Send(PBMessageID.MSG_BEGINMATCH_REQUEST, null);
+            Assert.Equal(0u, idle.WaitFor(PBMessageID.MSG_BEGINMATCH_RESPONSE).errcode);
+            StandIns.Game.MatchSeconds = 0.2;
             mate.Login("resultmate" + ++accounts, "123456");
             CharacterManager.p_Singleton = null;
             Hall.Enter("result" + ++accounts);
@@ -210,12 +221,16 @@ public class ResultTests : System.IDisposable
             Boot.Until(() => On("member2/name/Text") && Text("member2/name/Text") != "");
             Player.Execute("click right/match_auto");
             Boot.Until(() => GameBattle.Instance != null && GameBattle.Instance.isGaming, 30);
-            float t = Time.time + 0.3f;
-            foreach (var key in new[] { "W", "D", "S", "A" })
+            // a key on each beat, clockwise around the start (west of it north, north of it east, east of it south, south of it west),
+            // until the team has scored (its route's score is shared) or the battle ends; then the battle runs out
+            var music = MusicStepManager.Instance();
+            var home = Me.posLocal;
+            while (GameBattle.Instance.isGaming && Me.Score == 0)
             {
-                Player.RunUntil(() => Time.time >= t, 2);
-                Player.Execute("key " + key);
-                t += MusicStepManager.Instance().MusicStepTime;
+                float beat = music.MusicStartTime + music.MusicStepTime * (Mathf.FloorToInt((Time.time - music.MusicStartTime) / music.MusicStepTime) + 1);
+                Player.RunUntil(() => Time.time >= beat - 0.01f || !GameBattle.Instance.isGaming, 2);
+                int dx = Me.posLocal.x - home.x, dz = Me.posLocal.z - home.z;
+                Player.Execute("key " + (dz > 0 ? (dx > 0 ? "S" : "D") : (dx > 0 ? "A" : "W")));
             }
             AwaitResult("btn_next");
             Assert.Equal("队伍排名", Text("body_rate_grade/rank/body_pattern"));
