@@ -147,8 +147,7 @@ public class ResultTests : System.IDisposable
             mate.Send(PBMessageID.MSG_MATCHJOIN_REQUEST, new PB_MatchJoin_Request { jointype = 1 });
             Assert.NotNull(mate.WaitFor(PBMessageID.MSG_MATCHJOIN_RESPONSE));
             Enter("Center/btn_single", false);
-            var music = MusicStepManager.Instance();
-            float beat = music.MusicStartTime + music.MusicStepTime * (Mathf.FloorToInt((Time.time - music.MusicStartTime) / music.MusicStepTime) + 1);
+            float beat = SelfPlayTests.Beat(1);
             Player.RunUntil(() => Time.time >= beat - 0.01f, 2);
             Player.Execute("key W");
             AwaitResult("btn_next");
@@ -223,11 +222,10 @@ public class ResultTests : System.IDisposable
             Boot.Until(() => GameBattle.Instance != null && GameBattle.Instance.isGaming, 30);
             // a key on each beat, clockwise around the start (west of it north, north of it east, east of it south, south of it west),
             // until the team has scored (its route's score is shared) or the battle ends; then the battle runs out
-            var music = MusicStepManager.Instance();
             var home = Me.posLocal;
             while (GameBattle.Instance.isGaming && Me.Score == 0)
             {
-                float beat = music.MusicStartTime + music.MusicStepTime * (Mathf.FloorToInt((Time.time - music.MusicStartTime) / music.MusicStepTime) + 1);
+                float beat = SelfPlayTests.Beat(1);
                 Player.RunUntil(() => Time.time >= beat - 0.01f || !GameBattle.Instance.isGaming, 2);
                 int dx = Me.posLocal.x - home.x, dz = Me.posLocal.z - home.z;
                 Player.Execute("key " + (dz > 0 ? (dx > 0 ? "S" : "D") : (dx > 0 ? "A" : "W")));

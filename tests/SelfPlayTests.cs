@@ -48,7 +48,7 @@ public class SelfPlayTests : System.IDisposable
     }
 
     // the time of the next beat after the given number of beats from now
-    static float Beat(int after)
+    internal static float Beat(int after)
     {
         var music = MusicStepManager.Instance();
         return music.MusicStartTime + music.MusicStepTime * (Mathf.FloorToInt((Time.time - music.MusicStartTime) / music.MusicStepTime) + after);
