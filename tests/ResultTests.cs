@@ -210,7 +210,8 @@ public class ResultTests : System.IDisposable
             StandIns.Game.MatchSeconds = 60;
             idle.Send(PBMessageID.MSG_BEGINMATCH_REQUEST, null);
             Assert.Equal(0u, idle.WaitFor(PBMessageID.MSG_BEGINMATCH_RESPONSE).errcode);
-            StandIns.Game.MatchSeconds = 0.2;
+            lock (StandIns.Game.Lock)   // its handler answers, then sets its 60 s wait, under this lock
+                StandIns.Game.MatchSeconds = 0.2;
             mate.Login("resultmate" + ++accounts, "123456");
             CharacterManager.p_Singleton = null;
             Hall.Enter("result" + ++accounts);
