@@ -36,7 +36,7 @@ public class Preloader : MonoBehaviour
             if (path == "game.dat")
                 continue;
 
-            using (WWW www = new WWW(Path.Combine(Application.persistentDataPath, path)))
+            using (WWW www = new WWW(new Uri(Path.Combine(Application.persistentDataPath, path)).AbsoluteUri))
             {
                 lastfile = www.url;
                 yield return www;
