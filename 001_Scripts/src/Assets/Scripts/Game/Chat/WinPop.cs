@@ -26,7 +26,8 @@ public class WinPop : MonoBehaviour
     private void OnDestroy()
     {
         Main.gameClient.Handlers.Remove(PBMessage.PBMessageID.MSG_UPDATE_FRIENDREMARK_RESPONSE);
-        if (Main.gameClient.Handlers[PBMessage.PBMessageID.MSG_ROLEDATA_RESPONSE] == new NetClient.PacketHandler(OnSeachResponse))
+        if (Main.gameClient.Handlers.ContainsKey(PBMessage.PBMessageID.MSG_ROLEDATA_RESPONSE)
+            && Main.gameClient.Handlers[PBMessage.PBMessageID.MSG_ROLEDATA_RESPONSE] == new NetClient.PacketHandler(OnSeachResponse))
         {
             Main.gameClient.Handlers.Remove(PBMessage.PBMessageID.MSG_ROLEDATA_RESPONSE);
         }
@@ -160,6 +161,10 @@ public class WinPop : MonoBehaviour
     /// </summary>
     private void OnClickSendMessage()
     {
+        if (friend == null)
+        {
+            return;
+        }
         if (!Model.User.Current.CurrentRole.friends.ContainsKey(roleid)
             && !Model.User.Current.CurrentRole.tempfriends.ContainsKey(roleid))
         {
