@@ -276,10 +276,12 @@ namespace Model
                     box.SetButtonMessage(MessageBox.ButtonID.IDOK, () =>
                     {
                         SendJoinMatchTeamInfo(matchTeamInvite.teamid);
+                        MatchTeamInviteList.Remove(matchTeamInvite);
+                        ShowInviteMessageState = SHOW_INVITE_MESSAGE_STATE.SHOE_MESSAGE;
                     });
                     box.SetButtonMessage(MessageBox.ButtonID.IDCANCEL, () =>
                     {
-                        MatchTeamInviteList.RemoveAt(0);
+                        MatchTeamInviteList.Remove(matchTeamInvite);
                         ShowInviteMessageState = SHOW_INVITE_MESSAGE_STATE.SHOE_MESSAGE;
                     });
                 }
