@@ -188,10 +188,11 @@ public class SocialTests : IDisposable
             var text = GameObject.Find("temp_message_system(Clone)/m_in_message_bg/m_in_message").GetComponent<LinkImageText>();
             Assert.Equal("玩家<a href=seac100004>小飞龙</a>已将你添加为好友，<a href=addf100004>点击添加对方为好友</a>", text.text);
 
-            Social.Do("click m_in_message " + 3 * text.fontSize + " 0");
+            float left = text.rectTransform.position.x + Screen.width / 2f + text.rectTransform.rect.xMin;   // the text's left edge on the screen
+            Social.Do("click m_in_message " + (left + 3 * text.fontSize) + " 0");
             Boot.Until(() => GameObject.Find("popwindow/pop_window/pw_name") != null && GameObject.Find("pw_name").GetComponent<Text>().text == "小飞龙");
             Social.Do("click pop_window/close");
-            Social.Do("click m_in_message " + 16 * text.fontSize + " 0");
+            Social.Do("click m_in_message " + (left + 16 * text.fontSize) + " 0");
             Boot.Until(() => Social.Me.friends.ContainsKey(100004));
             Assert.True(Social.Role(100001).Friends.ContainsKey(100004));
         }

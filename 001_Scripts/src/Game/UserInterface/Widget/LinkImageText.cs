@@ -55,7 +55,9 @@ public class LinkImageText : Text, IPointerClickHandler
     {
         List<HrefInfo> hrefs = new List<HrefInfo>();
         GetOutputText(hrefs);
-        int index = (int)(eventData.position.x / Mathf.Max(1, fontSize));
+        Vector2 localPos;
+        RectTransformUtility.ScreenPointToLocalPointInRectangle(rectTransform, eventData.position, eventData.pressEventCamera, out localPos);
+        int index = (int)((localPos.x - rectTransform.rect.xMin) / Mathf.Max(1, fontSize));
         foreach (HrefInfo href in hrefs)
         {
             if (hrefs.Count == 1 || (index >= href.startIndex && index < href.endIndex))
