@@ -824,6 +824,7 @@ public class WinOtherPlayer : Window
             head.Find("name").GetComponent<Text>().text = list_guard[a].name;
             head.Find("defence_point").GetComponent<Text>().text = list_guard[a].guardvalue.ToString();
             string otherid = list_guard[a].id.ToString();
+            head.GetComponent<Button>().onClick.RemoveAllListeners();
             head.GetComponent<Button>().onClick.AddListener(delegate
             {
                 OpenOtherPlayerInfo(otherid);
@@ -1324,7 +1325,7 @@ public class WinOtherPlayer : Window
         System.DateTime dateTimeStart = System.TimeZone.CurrentTimeZone.ToLocalTime(new System.DateTime(1970, 1, 1));
         long lTime = long.Parse(timeStamp + "0000000"); ;
         System.TimeSpan toNow = new System.TimeSpan(lTime);
-        string dt = dateTimeStart.Add(toNow).ToString();
+        string dt = dateTimeStart.Add(toNow).ToString(System.Globalization.CultureInfo.InvariantCulture);
         string[] tttt = dt.Split('/');
         dt = tttt[2].Substring(0, 4) + "/" + tttt[0] + "/" + tttt[1] + tttt[2].Remove(0, 4);
         return dt;
