@@ -189,6 +189,9 @@ namespace Net
                     return;
                 handleError(ERR_READ, "HandleRead exception: " + exp.ToString());
             }
+            catch (ObjectDisposedException)
+            {
+            }
         }
 
         public int SendPacket(NetPacket pkt)
@@ -233,6 +236,9 @@ namespace Net
                 if (socket_ != (result.AsyncState as Socket))
                     return;
                 handleError(ERR_WRITE, "HandleWrite Exception:" + exp.ToString());
+            }
+            catch (ObjectDisposedException)
+            {
             }
         }
     }
