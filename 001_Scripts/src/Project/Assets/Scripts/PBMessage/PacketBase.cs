@@ -114,13 +114,13 @@ namespace PBMessage
         {
             if (check && !value.HasValue || dest == null)
                 return;
-            ProtoWriter.WriteFieldHeader(fieldNumber, WireType.Fixed32, dest);
+            ProtoWriter.WriteFieldHeader(fieldNumber, WireType.Fixed64, dest);
             ProtoWriter.WriteDouble(value.HasValue ? value.Value : 0, dest);
         }
 
         protected static void WriteDouble(int fieldNumber, double value, ProtoWriter dest, bool check)
         {
-            ProtoWriter.WriteFieldHeader(fieldNumber, WireType.Fixed32, dest);
+            ProtoWriter.WriteFieldHeader(fieldNumber, WireType.Fixed64, dest);
             ProtoWriter.WriteDouble(value, dest);
         }
 
