@@ -1221,6 +1221,7 @@ typeof(Sprite)));
 			tran.Find("defence_point").GetComponent<Text>().text = guard[i].guardvalue.ToString();//本周守护值
 
 			string otherid = guard[i].id.ToString();//别人id
+			tran.GetComponent<Button>().onClick.RemoveAllListeners();
 			tran.GetComponent<Button>().onClick.AddListener(() =>
 			{
 				OpenOtherPlayerInfo(otherid);
@@ -1758,7 +1759,7 @@ typeof(Sprite)));
 		DateTime dtStart = TimeZone.CurrentTimeZone.ToLocalTime(new DateTime(1970, 1, 1));
 		long lTime = long.Parse(timeStamp + "0000000");
 		TimeSpan toNow = new TimeSpan(lTime);
-		string DateTimestr = dtStart.Add(toNow).ToString();
+		string DateTimestr = dtStart.Add(toNow).ToString(System.Globalization.CultureInfo.InvariantCulture);
 		string[] tempstr = DateTimestr.Split('/');
 		DateTimestr = tempstr[2].Substring(0, 4) + "/" + tempstr[0] + "/" + tempstr[1] + tempstr[2].Remove(0, 4);
 		return DateTimestr;
