@@ -782,7 +782,10 @@ public class WinUIBattle : Window
                         if (m_firstRankRoleid != 0)
                         {
                             ExternalCharacter old = CharacterManager.singleton().GetCharacterByID(m_firstRankRoleid);
-                            old.ShowFirstMark(false);
+                            if (old != null)
+                            {
+                                old.ShowFirstMark(false);
+                            }
                         }
                         ExternalCharacter one = CharacterManager.singleton().GetCharacterByID(CharacterDatas[0].role.roleId);
                         if(one != null && one.m_BodyObj != null)
