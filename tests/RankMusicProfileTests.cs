@@ -40,11 +40,16 @@ public class RankMusicProfileTests
     {
         var b = new PlayerClient();
         b.Login(NewName(), "123456");
+        Give(b, to, gift);
+        return b;
+    }
+
+    static void Give(PlayerClient b, string to, long gift)
+    {
         b.Send(PBMessageID.MSG_SHOPBUY_REQUEST, new PB_ShopBuy_Request { shoptype = 4, itemid = gift, itemnum = 1 });
         Assert.Equal(0u, b.WaitFor(PBMessageID.MSG_SHOPBUY_RESPONSE).errcode);
         b.Send(PBMessageID.MSG_AWARDPLAYER_REQUEST, new PB_AwardPlayer_Request { userid = RoleOf(to).Id, giftid = gift, giftnum = 1 });
         Assert.Equal(0u, b.WaitFor(PBMessageID.MSG_AWARDPLAYER_RESPONSE).errcode);
-        return b;
     }
 
     [Fact]
@@ -212,6 +217,8 @@ public class RankMusicProfileTests
         string name = NewName();
         Hall.Enter(name);
         using var b = Giver(name, 15000001);
+        Give(b, name, 15000001);                       // the same guardian again: the charm grows by this gift alone
+        Boot.Until(() => Model.User.Current.CurrentRole.socialinfo.recordlist.Count == 2);
         var other = RoleOf(b.LoginData.baseinfo.name);
         lock (StandIns.Game.Lock)
         {
@@ -219,6 +226,7 @@ public class RankMusicProfileTests
             other.Battle[8][0] = 4321;
         }
         OpenProfile();
+        Assert.Equal("" + RoleOf(name).Glamour, Hall.Text("top/usercp/num_text_Meili"));
         Click("arrow_up");
         Click("fans_list/fan0");
         Boot.Until(() => Active("top_other/name&id/name_text"));

@@ -644,10 +644,12 @@ namespace Model
             {
                 PBMessage.PB_AwardPlayer_Notify msg = pkt.DecodePB<PBMessage.PB_AwardPlayer_Notify>();
                 bool flag = false;
+                long added = msg.guard.guardvalue;
                 for (int i = 0; i < User.Current.CurrentRole.socialinfo.guardlist.Count; i++)
                 {
                     if (User.Current.CurrentRole.socialinfo.guardlist[i].id == msg.guard.id)
                     {
+                        added = msg.guard.guardvalue - User.Current.CurrentRole.socialinfo.guardlist[i].guardvalue;
                         User.Current.CurrentRole.socialinfo.guardlist[i].guardvalue = msg.guard.guardvalue;
                         flag = true;
                     }
@@ -659,7 +661,7 @@ namespace Model
                 var list = User.Current.CurrentRole.socialinfo.guardlist.OrderByDescending(x => x.guardvalue);
                 User.Current.CurrentRole.socialinfo.guardlist = list.ToList();
                 //用于守护耐久实时更新
-                User.Current.CurrentRole.baseinfo.glamour += msg.guard.guardvalue;
+                User.Current.CurrentRole.baseinfo.glamour += added;
 
                 if (User.Current.CurrentRole.socialinfo.guardlist.Count > 50)
                 {
