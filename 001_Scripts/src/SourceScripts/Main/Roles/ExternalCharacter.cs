@@ -186,7 +186,7 @@ public class ExternalCharacter : MonoBehaviour
                     camerafollow.SacleCameraArea((1 + 0.02f * value) * skillquicken.m_CameraScaleRatio);
                 }
                 else
-                    camerafollow.SacleCameraArea(0.02f * value);
+                    camerafollow.SacleCameraArea(1 + 0.02f * value);
             }
             m_xpLevel = value;
 
