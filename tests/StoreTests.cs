@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.Host;
 using Xunit;
@@ -52,6 +53,8 @@ public class StoreTests
 
         Click("menu/zuoqi");
         Assert.False(Shown("list_view_shop/1"));
+        Transform previews = GameObject.Find("store_role_obj").transform;   // the skins' preview cameras go with their rows
+        Assert.Equal(3, Enumerable.Range(0, previews.childCount).Count(i => previews.GetChild(i).name == "role_camera"));
         Assert.True(Shown("list_view_shop/8/lock") && Shown("list_view_shop/10/lock"));
         Assert.Equal("0", Hall.Text("tip/text1"));
         Assert.Equal("3", Hall.Text("tip/text3"));

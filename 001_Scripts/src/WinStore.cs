@@ -43,6 +43,7 @@ public class WinStore : Window
     private GameObject[] GradeImgRight;
 
     private Dictionary<Transform, Coroutine> MotionChangeDic = new Dictionary<Transform, Coroutine>();
+    private Dictionary<Transform, Transform> roleCameraDic = new Dictionary<Transform, Transform>();
     Messenger.Listener listener = new Messenger.Listener();
 
     private const string shop_confirm_str = "确定";
@@ -155,6 +156,7 @@ public class WinStore : Window
         {
             GameObject.Destroy(list_view_shop.GetChild(i).gameObject);
         }
+        ClearRoleCameras();
         saveItemInfo = null;
         Config.ShopItem tempFirstInfo = null;
         foreach (Config.ShopItem item in Config.ShopItem.Configs.Values)
@@ -182,6 +184,7 @@ public class WinStore : Window
             delModelAll(item_role);
             CreateModel("ridecharacter", item.objectid + "", item_role, new Vector3(0, -1.25f, 0), new Vector3(0, -160, 0), Vector3.one * 0.75f, false, "Player");
             item_role.parent = store_role_obj.transform;
+            roleCameraDic[obj] = item_role;
             item_role.localEulerAngles = Vector3.zero;
             item_role.localScale = Vector3.one;
             item_role.localPosition = new Vector3(itemNum * 10000, 0, 0);
@@ -294,7 +297,10 @@ public class WinStore : Window
     {
         if (tran == null)
             return;
-        var role = tran.Find("role_camera/showrole");
+        Transform roleCamera;
+        if (!roleCameraDic.TryGetValue(tran, out roleCamera) || roleCamera == null)
+            return;
+        var role = roleCamera.Find("showrole");
         if (role == null)
             return;
         var wink = role.Find("wink");
@@ -843,8 +849,28 @@ public class WinStore : Window
         }
 
     }
+    private void ClearRoleCameras()
+    {
+        foreach (Transform cam in roleCameraDic.Values)
+        {
+            if (cam == null)
+                continue;
+            Camera camera = cam.GetComponent<Camera>();
+            RenderTexture rt = camera.targetTexture;
+            camera.targetTexture = null;
+            if (rt != null)
+            {
+                rt.Release();
+                Destroy(rt);
+            }
+            Destroy(cam.gameObject);
+        }
+        roleCameraDic.Clear();
+    }
+
     void OnDestroy()
     {
+        ClearRoleCameras();
         UICamera.orthographic = false;
         IsRunShowVisibleItem = false;
         if (store_role_obj)

@@ -37,6 +37,7 @@ namespace UnityEngine
     {
         public RenderTexture(int width, int height, int depth) { m_Width = width; m_Height = height; this.depth = depth; }
         public int depth { get; set; }
+        public void Release() { }
     }
 
     public class Sprite : Object
