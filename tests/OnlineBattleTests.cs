@@ -489,6 +489,18 @@ public class OnlineBattleTests : IDisposable
     }
 
     [Fact]
+    public void TheSpeedSkillWidensTheViewByItsScaleUntilItEnds()
+    {
+        TeamBattle(0, "skill1");
+        Player.Execute("click uitouchcontrol/skillbtn");
+        Boot.Until(() => Me.m_isSpeedUp);
+        var quicken = (SkillQuicken)Me.playerSkill;
+        Assert.Equal(Mathf.CeilToInt(CameraFollow.BaseZoneSize * (1 + 0.02f * Me.XpLevel) * quicken.m_CameraScaleRatio), CameraFollow.zonesize);
+        Boot.Until(() => !Me.m_isSpeedUp);
+        Assert.Equal(Mathf.CeilToInt(CameraFollow.BaseZoneSize * (1 + 0.02f * Me.XpLevel)), CameraFollow.zonesize);
+    }
+
+    [Fact]
     public void TheEndOfTheGameTimeReportsTheResultAndOpensTheResultScreen()
     {
         BattleServer.GameTimeMs = 3000;

@@ -47,7 +47,7 @@ public class CameraFollow : MonoBehaviour
 	//按比例拉远相机, 同时扩大可视范围
 	public void SacleCameraArea(float scale)
 	{
-		m_areaScale = scale;
+		m_areaScale = scale - 1;
 		zonesize = Mathf.CeilToInt(BaseZoneSize * (1 + m_areaScale));
 	}
 

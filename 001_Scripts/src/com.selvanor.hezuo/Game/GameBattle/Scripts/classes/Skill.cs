@@ -130,7 +130,7 @@ namespace Battle
 				if (owner.roleId == Main.MyUserId)
 				{
 					//重置为正常比例
-					ExternalCharacter.camerafollow.SacleCameraArea(0.02f*owner.XpLevel);
+					ExternalCharacter.camerafollow.SacleCameraArea(1+0.02f*owner.XpLevel);
 				}
 			}
 		}	
