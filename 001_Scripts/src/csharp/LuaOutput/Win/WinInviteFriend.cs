@@ -163,6 +163,8 @@ public class WinInviteFriend:Window
 				else
 				{
 					this.MatchTeamInviteList.RemoveAt(i);
+					--i;
+					--listCount;
 				}
 			}
 			if(this.invite_redpoint!=null)
