@@ -532,14 +532,7 @@ namespace Battle
                 }
             } else if (this.currCubeState == BattleCube.CubeState.Cube_Seizing)
             {
-                if (this.m_seizedCh == ch)
-                {
-                    this.m_seizedCh = null;
-                }
-                if (this.m_seizingCh == null || this.m_seizingCh.roleId == ch.roleId)
-                {
-                    this.RecoverSeizingCube();
-                }
+                this.CleanDieChSeizingCubes(ch);
             }
         }
 
